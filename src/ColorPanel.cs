@@ -1,0 +1,168 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using System.Collections.Generic;
+
+public class ColorPanel : MonoBehaviour, IPointerDownHandler, IDragHandler {
+    private Texture2D _texColor;
+    private int _texPanelWidth;
+    private int _texPanelHeight;
+    private RectTransform circleRect;
+
+    public System.Action<Color> ColorChangedEvent;
+
+    public Color GetColor()
+    {
+        Vector2 vec2 = circleRect.anchoredPosition;
+
+        return _texColor.GetPixel((int)vec2.x, (int)vec2.y);
+    }
+
+    public void Init()
+    {
+        RectTransform trans = transform as RectTransform;
+        _texPanelWidth = Mathf.FloorToInt(trans.sizeDelta.x);
+        _texPanelHeight = Mathf.FloorToInt(trans.sizeDelta.y);
+        _texColor = new Texture2D(_texPanelWidth, _texPanelHeight, TextureFormat.RGB24, true);
+
+        Color[] clrArray = CalcHueArrayColor(_texPanelWidth);
+
+        List<Color> list = new List<Color>();
+        for (int i = 0; i < _texPanelWidth; i++)
+        {
+            Color[] clrItemArray = CalcPalletArrayColor(clrArray[i], _texPanelHeight);
+
+            for (int j = 0; j < _texPanelHeight; j++)
+            {
+                list.Add(clrItemArray[j]);
+            }
+        }
+        _texColor.SetPixels(list.ToArray());
+        _texColor.Apply();
+
+        RawImage sqrColor = transform.GetComponent<RawImage>();
+        sqrColor.texture = _texColor;
+
+        circleRect = transform.Find("circle") as RectTransform;
+    }
+
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        Vector3 worldPos;
+
+        if(RectTransformUtility.ScreenPointToWorldPointInRectangle(circleRect, eventData.position, eventData.pressEventCamera, out worldPos))
+        {
+            circleRect.position = worldPos;
+        }
+
+        if (ColorChangedEvent != null)
+        {
+            ColorChangedEvent(GetColor());
+        }
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        Vector3 worldPos;
+
+        if (RectTransformUtility.ScreenPointToWorldPointInRectangle(circleRect, eventData.position, eventData.pressEventCamera, out worldPos))
+        {
+            circleRect.position = worldPos;
+        }
+
+        if (circleRect.anchoredPosition.x <= 0)
+        {
+            circleRect.anchoredPosition = new Vector2(0, circleRect.anchoredPosition.y);
+        }
+        if (circleRect.anchoredPosition.y <= 0)
+        {
+            circleRect.anchoredPosition = new Vector2(circleRect.anchoredPosition.x, 0);
+        }
+
+        if (circleRect.anchoredPosition.x >= _texPanelWidth - 1)
+        {
+            circleRect.anchoredPosition = new Vector2(_texPanelWidth - 1, circleRect.anchoredPosition.y);
+        }
+        if (circleRect.anchoredPosition.y >= _texPanelHeight - 1)
+        {
+            circleRect.anchoredPosition = new Vector2(circleRect.anchoredPosition.x, _texPanelHeight - 1);
+        }
+
+        if (ColorChangedEvent != null)
+        {
+            ColorChangedEvent(GetColor());
+        }
+    }
+
+    Color[] CalcHueArrayColor(int width)
+    {
+        Color[] pixelColors = new Color[width];
+        int hueWidth = (width - 1) / 3;
+
+        pixelColors[0] = Color.red;
+        pixelColors[hueWidth] = Color.green;
+        pixelColors[hueWidth + hueWidth] = Color.blue;
+        pixelColors[width - 1] = Color.red;
+
+        Color stepColor = (Color.green - Color.red) / hueWidth;
+
+        for (int j = 0; j < hueWidth; j++)
+        {
+            pixelColors[j] = Color.red + (stepColor * j);
+        }
+
+        stepColor = (Color.blue - Color.green) / hueWidth;
+
+        for (int j = hueWidth; j < hueWidth * 2; j++)
+        {
+            pixelColors[j] = Color.green + stepColor * (j - hueWidth);
+        }
+
+        stepColor = (Color.red - Color.blue) / (width - 1 - hueWidth - hueWidth);
+
+        for (int j = hueWidth * 2; j < width - 1; j++)
+        {
+            pixelColors[j] = Color.blue + stepColor * (j - hueWidth * 2);
+        }
+
+        return pixelColors;
+    }
+
+    Color[] CalcPalletArrayColor(Color hueColor, int height)
+    {
+        int width = height;
+        int myHeight = height;
+
+        Color[,] pixelColors = new Color[width, myHeight];
+
+        Color stepColor = (hueColor - Color.white) / (myHeight - 1);
+
+        for (int verticlaI = 0; verticlaI < myHeight; verticlaI++)
+        {
+            pixelColors[verticlaI, myHeight - 1] = Color.white + stepColor * verticlaI;
+        }
+
+        for (int acrossI = 0; acrossI < width; acrossI++)
+        {
+            stepColor = (pixelColors[acrossI, myHeight - 1] - Color.black) / (myHeight - 1);
+
+            for (int verticlaI = 0; verticlaI < myHeight; verticlaI++)
+            {
+                pixelColors[acrossI, verticlaI] = Color.black + stepColor * verticlaI;
+            }
+        }
+
+        List<Color> list = new List<Color>();
+
+        for (int verticlaI = 0; verticlaI < width; verticlaI++)
+        {
+            list.Add(pixelColors[verticlaI, height - 1]);
+        }
+        for (int acrossI = 0; acrossI < height; acrossI++)
+        {
+            list.Add(pixelColors[width - 1, acrossI]);
+        }
+
+        return list.ToArray();
+    }
+}

@@ -1,0 +1,51 @@
+public class AStarTreeNode<T> {
+    /// <summary>
+    /// X
+    /// </summary>
+    public int X;
+    /// <summary>
+    /// Y
+    /// </summary>
+    public int Y;
+    /// <summary>
+    /// Level
+    /// </summary>
+    public int Level;
+    /// <summary>
+    /// xv 最优
+    /// </summary>
+    public float Xv;
+    /// <summary>
+    /// yv 最劣
+    /// </summary>
+    public float Yv;
+    /// <summary>
+    /// 可通行？
+    /// </summary>
+    public bool Available;
+    public AStarTreeNode<T> E;
+    public AStarTreeNode<T> W;
+    public AStarTreeNode<T> S;
+    public AStarTreeNode<T> N;
+    public AStarTreeNode<T> EN;
+    public AStarTreeNode<T> WN;
+    public AStarTreeNode<T> ES;
+    public AStarTreeNode<T> WS;
+    internal T Value;
+
+    internal AStarTreeNode(int x,int y, int level, float xv, float yv, T value)
+    {
+        X = x;
+        Y = y;
+        Level = level;
+        Xv = xv;
+        Yv = yv;
+        Available = true;
+        Value = value;
+    }
+}
+
+class TempNodeValue
+{
+    public bool HaveNot = true;
+}

@@ -1,0 +1,59 @@
+using System.Collections;
+using System.Collections.Generic;
+using Base;
+
+public static class VideoRewardCfg
+{
+    public enum Key
+    {
+        ID,
+        RewardType,
+        RewardCount
+    }
+
+    static string ConfigFile = "Config/VideoReward.csv";
+    static List<List<string>> _content;
+
+    public static void Init()
+    {
+		_content = CSVHelper.ReadCSVFile(Utility.AppDataScriptUrl + ConfigFile);
+    }
+
+    public static List<int> GetIDs()
+    {
+        List<int> ids = new List<int>();
+        for (int i = 2; i < _content.Count; i++)
+        {
+            int id = int.Parse(_content[i][(int)Key.ID]);
+            ids.Add(id);
+        }
+
+        return ids;
+    }
+
+    public static IDictionary<int, object> GetCfg(int assetID)
+    {
+        IDictionary<int, object> cfg = new Dictionary<int, object>();
+        int index = -1;
+        for (int i = 2; i < _content.Count; i++)
+        {
+            int curRowCarID;
+            int.TryParse(_content[i][(int)Key.ID], out curRowCarID);
+            if (assetID == curRowCarID)
+            {
+                index = i;
+                break;
+            }
+        }
+    
+        if (index >= 0)
+        {
+            cfg[0] = int.Parse(_content[index][0]);
+            cfg[1] = int.Parse(_content[index][1]);
+            cfg[2] = int.Parse(_content[index][2]);
+        }
+    
+
+        return cfg;
+    }
+}
