@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using Base;
+using IAsyncResult = Base.IAsyncResult;
 
 public class LoadFxLightAssetResult : IAsyncResult
 {

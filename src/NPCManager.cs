@@ -9,7 +9,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Base;
-using Game;
+using static Game;
 
 //角色管理者
 public class NPCManager
@@ -139,9 +139,9 @@ public class NPCManager
     int TopCount = 1200;
 
     //生成NPC
-    public void SpawnNPC(Game.Character cha)
+    public void SpawnNPC(Character cha)
     {
-        cha.ThisTransform.parent = App.DP_NPC;
+        cha.ThisTransform.parent = Game.App.DP_NPC;
         _createdCharacters.Add(cha);
         // The list only shrinks in UnInit, so once it reaches 1201 cars, every later SpawnNPC call
         // turns spawning off again, even after Continue.
@@ -172,10 +172,10 @@ public class NPCManager
 
             // The node index goes round in a circle: with 3 nodes, cars use 0, 1, 2 and then start
             // again at 0. It also resets if the node list has shrunk.
-            if (_indexDP < 0 || _indexDP >= App.DpNPCs.Count) {
+            if (_indexDP < 0 || _indexDP >= Game.App.DpNPCs.Count) {
                 _indexDP = 0;
             }
-            Transform dp = App.DpNPCs[_indexDP]; _indexDP++;
+            Transform dp = Game.App.DpNPCs[_indexDP]; _indexDP++;
             task.Position = dp.position;
             task.Rotation = dp.rotation;
 

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Game;
+using static Game;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

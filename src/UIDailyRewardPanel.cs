@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Base;
-using Base.Core;
+using static Base.Core;
 
 public class UIDailyRewardPanel : UIPanel
 {

@@ -1,6 +1,6 @@
 using Base;
 using DG.Tweening;
-using Game;
+using static Game;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,8 +21,8 @@ public class UIHUDTextWidget : MonoBehaviour
 
         IgContent.color = clrText;
 
-        var pos = new Vector2(screenPos.x / Screen.width * App.TfCanvas.sizeDelta.x,
-            screenPos.y / Screen.height * App.TfCanvas.sizeDelta.y);
+        var pos = new Vector2(screenPos.x / Screen.width * Game.App.TfCanvas.sizeDelta.x,
+            screenPos.y / Screen.height * Game.App.TfCanvas.sizeDelta.y);
         RcTransform.anchoredPosition = pos;
 
         Utility.WaitForTime(2f, ar =>

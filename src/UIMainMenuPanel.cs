@@ -1,6 +1,6 @@
 using UnityEngine.UI;
 using Base;
-using Base.Framework;
+using static Base.Framework;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using Base;
 using DG.Tweening;
-using Game;
-using GameRule;
+using static Game;
+using static GameRule;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -76,7 +76,7 @@ public class UIPlayerHUDWidget : MonoBehaviour
         _tfIgCountWidth3 = new Vector2(IgCountWidth3, _tfInViewIgCount.sizeDelta.y);
         _tfIgCountWidth4 = new Vector2(IgCountWidth4, _tfInViewIgCount.sizeDelta.y);
 
-        playState = (PlayState)App.GetState(PlayState.ID);
+        playState = (PlayState)Game.App.GetState(PlayState.ID);
     }
 
     void Update()
@@ -116,8 +116,8 @@ public class UIPlayerHUDWidget : MonoBehaviour
             GoInView.SetActive(true);
             GoOutView.SetActive(false);
 
-            _pos.x = (screenPos.x - 0.5f * Screen.width) / Screen.width * App.TfCanvas.sizeDelta.x;
-            _pos.y = (screenPos.y - 0.5f * Screen.height) / Screen.height * App.TfCanvas.sizeDelta.y;
+            _pos.x = (screenPos.x - 0.5f * Screen.width) / Screen.width * Game.App.TfCanvas.sizeDelta.x;
+            _pos.y = (screenPos.y - 0.5f * Screen.height) / Screen.height * Game.App.TfCanvas.sizeDelta.y;
             _rectTransform.anchoredPosition = Vector2.Lerp(_rectTransform.anchoredPosition, _pos, 2 * Time.deltaTime);
         }
 

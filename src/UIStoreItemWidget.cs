@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Base;
 using DG.Tweening;
-using Game;
+using static Game;
 using UnityEngine;
 using UnityEngine.UI;
 
