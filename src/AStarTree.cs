@@ -107,7 +107,7 @@ public class AStarTree<T>
             List<AStarTreeNode<T>> nodeRow = new List<AStarTreeNode<T>>();
             for (int j = -(SideCount - 1); j < SideCount; j++)
             {
-                var node = new AStarTreeNode<T>(i, j, 0, 0, 0);
+                var node = new AStarTreeNode<T>(i, j, 0, 0, 0, default(T));
                 nodeRow.Add(node);
             }
             NodeList.Add(nodeRow);

@@ -119,7 +119,7 @@ public class NPCManager
         player.SubordinateGroup.PutInSites();
     }
 
-    public void AppendCharacter(Character player, int count) {
+    public void AppendCharacter(Character player, int count = 1) {
         for (int i = 0; i < count; i++) {
             string AssetName = player.Setting.AssetName;
             CharacterSetting setting = CarCfg.GetNPCSetting(AssetName);

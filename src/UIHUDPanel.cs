@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using DG.Tweening;
 using Base;
+using UnityStandardAssets.CrossPlatformInput;
 
 public class UIHUDPanel : UIPanel
 {

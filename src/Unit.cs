@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
+using Base;
 
 public class Unit
 {
@@ -182,7 +183,7 @@ public class Unit
             if (_thisCharacter.Force > hitC.Force)
             {
                 //被撞者是玩家
-                if (hitC.Setting.ControlType == CharacterSetting.CharacterControlType.Player)
+                if (hitC.Setting.ControlType == CharacterSetting.CharacterControlType.Player || hitC.Setting.ControlType == CharacterSetting.CharacterControlType.Main)
                 {
                     if (hitC.SubordinateGroup.UnitCount == 0)
                     {
@@ -215,7 +216,7 @@ public class Unit
             }
             else if (_thisCharacter.Force < hitC.Force)
             {
-                if (_thisCharacter.Setting.ControlType == CharacterSetting.CharacterControlType.Player)
+                if (_thisCharacter.Setting.ControlType == CharacterSetting.CharacterControlType.Player || _thisCharacter.Setting.ControlType == CharacterSetting.CharacterControlType.Main)
                 {
                     if (_thisCharacter.SubordinateGroup.UnitCount == 0)
                     {

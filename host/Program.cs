@@ -1,0 +1,145 @@
+/*
+ * The host example: does Unity's part. It makes the scene's root object Startup as a placeholder,
+ * adds the Startup component as the scene would give it, and runs the player loop paced to the wall
+ * clock, while it reads what a finger and the screen do from its input, one command a line:
+ *   tap PATH | set PATH VALUE | axis NAME VALUE | wait SECONDS | screen | quit
+ * PATH is an object's hierarchy path below the UI panels' root, e.g. UIMainMenuPanel/Bottom/BT_Start.
+ */
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandardAssets.CrossPlatformInput;
+
+public static class Host
+{
+    static readonly BlockingCollection<string> Lines = new BlockingCollection<string>();
+
+    public static void Main(string[] args)
+    {
+        Application.persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "car-game-host");
+        Directory.CreateDirectory(Application.persistentDataPath);
+
+        GameObject root = Engine.Placeholder("Startup");
+        Startup startup = root.AddComponent<Startup>();
+        startup.ExecuteLua = Array.IndexOf(args, "--lua") >= 0;
+
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) { Lines.Add(line); }
+            Lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
+
+        Stopwatch clock = Stopwatch.StartNew();
+        float waitUntil = 0f;
+        while (true)
+        {
+            if (Time.time >= waitUntil)
+            {
+                if (Lines.IsCompleted) { return; }
+                string line;
+                if (Lines.TryTake(out line))
+                {
+                    string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                    if (words.Length > 0 && words[0] == "quit") { return; }
+                    if (words.Length > 0 && words[0] == "wait") { waitUntil = Time.time + float.Parse(words[1]); }
+                    else if (words.Length > 0) { Console.WriteLine(Run(words)); }
+                }
+            }
+
+            Engine.Frame();
+            int ahead = (int)(Time.realtimeSinceStartup * 1000 - clock.ElapsedMilliseconds);
+            if (ahead > 0) { Thread.Sleep(ahead); }
+        }
+    }
+
+    static string Run(string[] words)
+    {
+        Transform panels = Game.UIPanelMgr.PanelRoot;
+        if (words[0] == "screen")
+        {
+            var sb = new System.Text.StringBuilder();
+            if (panels != null) { Describe(panels, string.Empty, sb); }
+            return sb.ToString().TrimEnd();
+        }
+        if (words[0] == "axis" && words.Length == 3)
+        {
+            CrossPlatformInputManager.SetAxis(words[1], float.Parse(words[2]));
+            return "ok";
+        }
+        Transform target = panels == null || words.Length < 2 ? null : Lookup(panels, words[1]);
+        if (target == null) { return "no such object: " + (words.Length > 1 ? words[1] : string.Empty); }
+        if (words[0] == "tap")
+        {
+            Button button = Get<Button>(target);
+            if (button == null || !button.interactable || !Visible(target)) { return "not a button on screen: " + words[1]; }
+            button.onClick.Invoke();
+            return "ok";
+        }
+        if (words[0] == "set" && words.Length == 3)
+        {
+            string value = words[2];
+            if (Get<Toggle>(target) != null) { Get<Toggle>(target).isOn = bool.Parse(value); }
+            else if (Get<Slider>(target) != null) { Get<Slider>(target).value = float.Parse(value); }
+            else if (Get<InputField>(target) != null) { Get<InputField>(target).text = value; Get<InputField>(target).onEndEdit.Invoke(value); }
+            else { return "not a toggle, slider or input field: " + words[1]; }
+            return "ok";
+        }
+        return "unknown command";
+    }
+
+    // What the screen shows: each active text with its path, and each active button in brackets.
+    static void Describe(Transform parent, string path, System.Text.StringBuilder sb)
+    {
+        for (int i = 0; i < parent.childCount; i++)
+        {
+            Transform child = parent.GetChild(i);
+            if (!Visible(child)) { continue; }
+            string childPath = path.Length == 0 ? child.name : path + "/" + child.name;
+            if (Get<Button>(child) != null) { sb.AppendLine("[" + childPath + "]"); }
+            Text text = Get<Text>(child);
+            if (text != null && !string.IsNullOrEmpty(text.text)) { sb.AppendLine(childPath + ": " + text.text); }
+            InputField field = Get<InputField>(child);
+            if (field != null) { sb.AppendLine(childPath + ": " + field.text); }
+            Describe(child, childPath, sb);
+        }
+    }
+
+    // Active, and not animated out: a panel's Animator with its "Show" parameter off hides it.
+    static bool Visible(Transform t)
+    {
+        for (; t != null; t = t.parent)
+        {
+            if (!t.gameObject.activeSelf) { return false; }
+            Animator animator = Get<Animator>(t);
+            if (animator != null && animator.HasBool("Show") && !animator.GetBool("Show")) { return false; }
+        }
+        return true;
+    }
+
+    static Transform Lookup(Transform parent, string path)
+    {
+        foreach (string name in path.Split('/'))
+        {
+            Transform found = null;
+            for (int i = 0; i < parent.childCount && found == null; i++)
+            {
+                if (parent.GetChild(i).name == name) { found = parent.GetChild(i); }
+            }
+            if (found == null) { return null; }
+            parent = found;
+        }
+        return parent;
+    }
+
+    // Components already on the object; a lookup here must not add what a placeholder lacks.
+    static T Get<T>(Transform t) where T : Component
+    {
+        T[] all = t.GetComponents<T>();
+        return all.Length > 0 ? all[0] : null;
+    }
+}

@@ -1,0 +1,6 @@
+using Base;
+
+public class CharacterAsyncRequest : AsyncRequest
+{
+    public int UID;
+}

@@ -1,0 +1,131 @@
+// Stand-in for UnityEngine.UI controls: Selectable, Button, Toggle with ToggleGroup, Slider and InputField.
+// They keep their values and raise their events: a tap is Button.OnPointerClick (or onClick.Invoke()); Toggle.isOn
+// raises onValueChanged and turns the other toggles of its group off; Slider.value is clamped and raises
+// onValueChanged on a change; InputField.text raises onValueChanged, and ending an edit is onEndEdit.Invoke(text).
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+        public virtual bool IsInteractable() { return interactable; }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        ButtonClickedEvent onClickField = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get { return onClickField; } set { onClickField = value; } }
+
+        // A tap: like Unity, only an active, interactable button raises onClick.
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) onClickField.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        bool isOnField;
+        ToggleGroup groupField;
+
+        public ToggleGroup group
+        {
+            get { return groupField; }
+            set
+            {
+                if (groupField != null) groupField.UnregisterToggle(this);
+                groupField = value;
+                if (value == null) return;
+                value.RegisterToggle(this);
+                if (isOnField) value.NotifyToggleOn(this);
+            }
+        }
+
+        public bool isOn
+        {
+            get { return isOnField; }
+            set
+            {
+                if (isOnField == value) return;
+                isOnField = value;
+                if (groupField != null)
+                {
+                    groupField.RegisterToggle(this);
+                    if (value) groupField.NotifyToggleOn(this);
+                    else if (!groupField.allowSwitchOff && !groupField.AnyTogglesOn()) { isOnField = true; return; }
+                }
+                onValueChanged.Invoke(isOnField);
+            }
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        readonly List<Toggle> toggles = new List<Toggle>();
+        public bool allowSwitchOff { get; set; }
+
+        public void RegisterToggle(Toggle toggle) { if (!toggles.Contains(toggle)) toggles.Add(toggle); }
+        public void UnregisterToggle(Toggle toggle) { toggles.Remove(toggle); }
+        public bool AnyTogglesOn() { return toggles.Exists(t => t != null && t.isOn); }
+
+        public void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (Toggle t in toggles.ToArray())
+                if (t != toggle && t != null) t.isOn = false;
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float> { }
+
+        public SliderEvent onValueChanged = new SliderEvent();
+        float valueField, minField, maxField = 1f;
+
+        public float minValue { get { return minField; } set { minField = value; Set(valueField); } }
+        public float maxValue { get { return maxField; } set { maxField = value; Set(valueField); } }
+        public float value { get { return valueField; } set { Set(value); } }
+
+        void Set(float v)
+        {
+            v = Mathf.Clamp(v, Math.Min(minField, maxField), Math.Max(minField, maxField));
+            if (v == valueField) return;
+            valueField = v;
+            onValueChanged.Invoke(v);
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        public class SubmitEvent : UnityEvent<string> { }
+        public class OnChangeEvent : UnityEvent<string> { }
+
+        SubmitEvent onEndEditField = new SubmitEvent();
+        OnChangeEvent onValueChangedField = new OnChangeEvent();
+        string textField = "";
+
+        public SubmitEvent onEndEdit { get { return onEndEditField; } set { onEndEditField = value; } }
+        public OnChangeEvent onValueChanged { get { return onValueChangedField; } set { onValueChangedField = value; } }
+
+        public string text
+        {
+            get { return textField; }
+            set
+            {
+                value = value ?? "";
+                if (value == textField) return;
+                textField = value;
+                onValueChangedField.Invoke(value);
+            }
+        }
+    }
+}
