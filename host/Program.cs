@@ -68,7 +68,10 @@ public static class Host
         }
         if (words[0] == "axis" && words.Length == 3)
         {
-            CrossPlatformInputManager.SetAxis(words[1], float.Parse(words[2]));
+            // An axis name may hold a space ("Mouse X"): the value is the last word.
+            string rest = words[1] + " " + words[2];
+            int cut = rest.LastIndexOf(' ');
+            CrossPlatformInputManager.SetAxis(rest.Substring(0, cut), float.Parse(rest.Substring(cut + 1)));
             return "ok";
         }
         Transform target = panels == null || words.Length < 2 ? null : Lookup(panels, words[1]);
@@ -103,20 +106,24 @@ public static class Host
             if (Get<Button>(child) != null) { sb.AppendLine("[" + childPath + "]"); }
             Text text = Get<Text>(child);
             if (text != null && !string.IsNullOrEmpty(text.text)) { sb.AppendLine(childPath + ": " + text.text); }
+            TMPro.TextMeshProUGUI richText = Get<TMPro.TextMeshProUGUI>(child);
+            if (richText != null && !string.IsNullOrEmpty(richText.text)) { sb.AppendLine(childPath + ": " + richText.text); }
             InputField field = Get<InputField>(child);
             if (field != null) { sb.AppendLine(childPath + ": " + field.text); }
             Describe(child, childPath, sb);
         }
     }
 
-    // Active, and not animated out: a panel's Animator with its "Show" parameter off hides it.
+    // Active, and not animated out: an Animator with its "Show" parameter off hides its object; a
+    // panel's Animator starts with it off, as its controller would.
     static bool Visible(Transform t)
     {
-        for (; t != null; t = t.parent)
+        Transform panels = Game.UIPanelMgr.PanelRoot;
+        for (; t != null && t != panels; t = t.parent)
         {
             if (!t.gameObject.activeSelf) { return false; }
             Animator animator = Get<Animator>(t);
-            if (animator != null && animator.HasBool("Show") && !animator.GetBool("Show")) { return false; }
+            if (animator != null && !animator.GetBool("Show") && (t.parent == panels || animator.HasParameter("Show"))) { return false; }
         }
         return true;
     }

@@ -31,6 +31,8 @@ namespace Base
     //观察者
     public class Mediator
     {
+        public static int ID;
+
         protected int _id;
 
         public Mediator(int id)

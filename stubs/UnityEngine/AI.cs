@@ -8,8 +8,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public float distance { get; set; }
-        public bool hit { get; set; }
     }
 
     public static class NavMesh
@@ -19,9 +17,8 @@ namespace UnityEngine.AI
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             var p = new Vector3(sourcePosition.x, 0f, sourcePosition.z);
-            float d = Mathf.Abs(sourcePosition.y);
-            hit = new NavMeshHit { position = p, distance = d, hit = d <= maxDistance };
-            return hit.hit;
+            hit = new NavMeshHit { position = p };
+            return Mathf.Abs(sourcePosition.y) <= maxDistance;
         }
     }
 
@@ -31,19 +28,14 @@ namespace UnityEngine.AI
         Vector3 dest;
         public float speed = 3.5f;
         public float acceleration = 8f;
-        public float angularSpeed = 120f;
         public float radius = 0.5f;
         public float stoppingDistance;
-        public bool updateRotation = true;
-        public bool isStopped;
         public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
-        public bool hasPath { get; private set; }
-        public Vector3 velocity { get; set; }
+        [System.NonSerialized] bool hasPath;
 
         public NavMeshAgent() { agents.Add(this); }
 
         public Vector3 destination { get { return hasPath ? dest : transform.position; } set { SetDestination(value); } }
-        public float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, dest) : 0f; } }
         public bool SetDestination(Vector3 target)
         {
             if (!isActiveAndEnabled) { Debug.LogError("SetDestination can only be called on an active agent"); return false; }
@@ -51,8 +43,6 @@ namespace UnityEngine.AI
             hasPath = true;
             return true;
         }
-        public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
-        public bool Warp(Vector3 position) { transform.position = position; ResetPath(); return true; }
         public void Move(Vector3 offset)
         {
             if (!isActiveAndEnabled) { Debug.LogError("Move can only be called on an active agent"); return; }
@@ -68,14 +58,12 @@ namespace UnityEngine.AI
 
         void Step(float dt)
         {
-            if (!hasPath || isStopped) { velocity = Vector3.zero; return; }
+            if (!hasPath) return;
             Vector3 to = dest - transform.position;
             float dist = to.magnitude;
-            if (dist <= Mathf.Max(stoppingDistance, 1e-4f)) { velocity = Vector3.zero; return; }
-            float step = Mathf.Min(speed * dt, dist);
-            velocity = to / dist * speed;
-            transform.position += to / dist * step;
-            if (updateRotation && (to.x * to.x + to.z * to.z) > 1e-8f) transform.rotation = Quaternion.LookRotation(new Vector3(to.x, 0f, to.z));
+            if (dist <= Mathf.Max(stoppingDistance, 1e-4f)) return;
+            transform.position += to / dist * Mathf.Min(speed * dt, dist);
+            if ((to.x * to.x + to.z * to.z) > 1e-8f) transform.rotation = Quaternion.LookRotation(new Vector3(to.x, 0f, to.z));
         }
     }
 }

@@ -9,9 +9,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
 
         // Perspective projection from the transform and the vertical field of view; z is the distance along forward.
         public Vector3 WorldToViewportPoint(Vector3 p)
@@ -37,22 +34,17 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        public float speed = 1f;
         T Get<T>(string name) { return parameters.TryGetValue(name, out object v) && v is T t ? t : default(T); }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { return Get<float>(name); }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return Get<int>(name); }
         public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters[name] = false; }
+        public bool HasParameter(string name) { return parameters.ContainsKey(name); }
     }
 
     public abstract class Renderer : Component
     {
         Material[] mats = new Material[0];
-        bool instanced;
+        [NonSerialized] bool instanced;
         public bool enabled = true;
         public int lightmapIndex = -1;
         public Vector4 lightmapScaleOffset = new Vector4(1, 1, 0, 0);
@@ -64,22 +56,12 @@ namespace UnityEngine
             if (mats.Length == 0) mats = new[] { new Material(Shader.Find("Standard")) { name = name } };
             else mats = mats.Select(m => m == null ? null : new Material(m) { name = m.name + " (Instance)" }).ToArray();
         }
-        public Material sharedMaterial
-        {
-            get { return mats.Length > 0 ? mats[0] : null; }
-            set { mats = new[] { value }; instanced = false; }
-        }
-        public Material[] sharedMaterials { get { return (Material[])mats.Clone(); } set { mats = (Material[])value.Clone(); instanced = false; } }
         public Material material
         {
             get { Instance(); return mats[0]; }
             set { mats = new[] { value }; instanced = true; }
         }
-        public Material[] materials
-        {
-            get { Instance(); return (Material[])mats.Clone(); }
-            set { mats = (Material[])value.Clone(); instanced = true; }
-        }
+        public Material[] materials { get { Instance(); return (Material[])mats.Clone(); } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -93,27 +75,20 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
         public Shader shader;
-        public int renderQueue = 2000;
 
         Material() { shader = Shader.Find("Standard"); }
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
             shader = source.shader;
-            renderQueue = source.renderQueue;
             name = source.name;
             foreach (var p in source.props) props[p.Key] = p.Value;
         }
         T Get<T>(string name) { return props.TryGetValue(name, out object v) && v is T t ? t : default(T); }
-        public Color color { get { return props.ContainsKey("_Color") ? GetColor("_Color") : Color.white; } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public void SetColor(string name, Color value) { props[name] = value; }
         public Color GetColor(string name) { return Get<Color>(name); }
-        public void SetFloat(string name, float value) { props[name] = value; }
-        public float GetFloat(string name) { return Get<float>(name); }
         public void SetTexture(string name, Texture value) { props[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name); }
-        public bool HasProperty(string name) { return props.ContainsKey(name); }
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -137,10 +112,8 @@ namespace UnityEngine
         }
         public Color GetPixel(int x, int y)
         {
-            return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+            return pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
         }
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
         public void SetPixels(Color[] colors)
         {
             if (colors.Length != pixels.Length) throw new ArgumentException("Array size must be at least width*height");
@@ -153,21 +126,11 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; internal set; }
-        public Rect rect { get; internal set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
     }
 
-    public class Light : Behaviour
-    {
-        public Color color = Color.white;
-        public float intensity = 1f;
-    }
+    public class Light : Behaviour { }
 
-    public class AudioClip : Object
-    {
-        public float length { get; internal set; }
-    }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
@@ -185,19 +148,9 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
     }
 
-    public class BoxCollider : Collider
-    {
-        public Vector3 center;
-        public Vector3 size = Vector3.one;
-    }
+    public class BoxCollider : Collider { }
 
-    public class Rigidbody : Component
-    {
-        public bool isKinematic;
-        public bool useGravity = true;
-        public Vector3 velocity;
-    }
+    public class Rigidbody : Component { }
 }

@@ -16,7 +16,7 @@ namespace UnityEngine
         public static void Reset()
         {
             EngineLoop.pendingDestroy.Clear();
-            foreach (GameObject g in EngineLoop.objects.Where(o => o.inScene && o.transform.parentField == null).ToList())
+            foreach (GameObject g in EngineLoop.objects.Where(o => o.transform.parentField == null).ToList())
                 Object.DestroyImmediate(g);
             EngineLoop.pendingDestroy.Clear();
             Resources.cache.Clear();
@@ -56,22 +56,18 @@ namespace UnityEngine
     {
         internal static double clock;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float time { get { return (float)clock; } }
-        public static float unscaledTime { get { return (float)clock; } }
         public static float realtimeSinceStartup { get { return (float)clock; } }
-        public static float timeSinceLevelLoad { get { return (float)clock; } }
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
         internal static void Advance(float step) { deltaTime = step; clock += step; frameCount++; }
-        internal static void Reset() { clock = 0; deltaTime = 0f; frameCount = 0; timeScale = 1f; }
+        internal static void Reset() { clock = 0; deltaTime = 0f; frameCount = 0; }
     }
 
     static class EngineLoop
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        internal static readonly List<KeyValuePair<Object, double>> pendingDestroy = new List<KeyValuePair<Object, double>>();
+        internal static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal static void Call(MonoBehaviour mb, string name)
@@ -165,19 +161,11 @@ namespace UnityEngine
             if (g.inScene && g.activeInHierarchy) ActiveChanged(g, true);
         }
 
-        internal static void DestroyLater(Object obj, float delay)
-        {
-            pendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.clock + delay));
-        }
-
         internal static void FlushDestroy()
         {
-            var due = pendingDestroy.Where(p => p.Value <= Time.clock + 1e-6).ToList();
-            foreach (var p in due)
-            {
-                pendingDestroy.Remove(p);
-                if (Object.Alive(p.Key)) DestroyNow(p.Key);
-            }
+            Object[] due = pendingDestroy.ToArray();
+            pendingDestroy.Clear();
+            foreach (Object o in due) if (Object.Alive(o)) DestroyNow(o);
         }
 
         internal static void DestroyNow(Object obj)
@@ -292,7 +280,7 @@ namespace UnityEngine
             return ns.StartsWith("UnityEngine") || ns == "TMPro";
         }
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Clone(Object original)
         {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -308,11 +296,7 @@ namespace UnityEngine
             foreach (var pair in map.ToList())
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map, StandIn);
             root.name = src.name + "(Clone)";
-            root.asset = true;
-            if (parent != null) root.transform.SetParent(parent, worldStays);
-            else EngineLoop.SetAsset(root, false);
-            if (pos.HasValue) root.transform.position = pos.Value;
-            if (rot.HasValue) root.transform.rotation = rot.Value;
+            EngineLoop.SetAsset(root, false);
             EngineLoop.WakeTree(root);
             return (Object)map[original];
         }
@@ -321,7 +305,7 @@ namespace UnityEngine
         {
             var dst = new GameObject(src.name, src.transform is RectTransform)
             {
-                activeSelfField = src.activeSelfField, placeholderSelf = src.placeholderSelf, asset = true, layer = src.layer, tag = src.tag
+                activeSelfField = src.activeSelfField, placeholderSelf = src.placeholderSelf, asset = true, layer = src.layer
             };
             map[src] = dst;
             Transform st = src.transform, dt = dst.transform;
@@ -350,7 +334,7 @@ namespace UnityEngine
             {
                 bool all = allFields(f.DeclaringType);
                 if (!all && !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
-                if (Blanks.NonSerialized(f) && !all) continue;
+                if (Blanks.NonSerialized(f)) continue;
                 object v = CopyValue(f.GetValue(src), map, all);
                 if (v != Skip) f.SetValue(dst, v);
             }
@@ -397,6 +381,8 @@ namespace UnityEngine
             bool system = (t.Namespace ?? "").StartsWith("System");
             if (t.IsDefined(typeof(SerializableAttribute), false) && !system || StandIn(t) && standIn)
                 return CopyObject(v, map, standIn);
+            if (standIn && v is IEnumerable && t.IsGenericType && t.GetConstructor(new[] { typeof(IEnumerable<>).MakeGenericType(t.GetGenericArguments()) }) != null)
+                return map[v] = Activator.CreateInstance(t, v);
             return standIn ? v : Skip;
         }
 
@@ -409,7 +395,7 @@ namespace UnityEngine
             for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
                 foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (bt == typeof(Object) && f.Name != "objName") continue;
+                    if (bt == typeof(Object) && f.Name != "objName" || Blanks.NonSerialized(f)) continue;
                     bool all = standIn || StandIn(bt);
                     if (!all && !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
                     object c = CopyValue(f.GetValue(v), map, all);

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's global services: Debug, Random, Resources, Application, Screen, QualitySettings,
-// RenderSettings, LightmapSettings, Input, Gizmos, Physics, LayerMask, attributes and enums; SceneManagement; Rendering.
+// RenderSettings, DynamicGI, Input, Gizmos, Physics, LayerMask, attributes and enums; SceneManagement; Rendering.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,13 +9,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Out.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e) { Console.Out.WriteLine("Exception: " + e); }
     }
@@ -23,22 +19,8 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-        public static void InitState(int seed) { rng = new System.Random(seed); }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-        public static float value { get { return (float)rng.NextDouble(); } }
-    }
-
-    public class AsyncOperation
-    {
-        public bool isDone { get; internal set; } = true;
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
     }
 
     public static class Resources
@@ -57,9 +39,7 @@ namespace UnityEngine
             if (o != null) cache[(path, type)] = o;
             return o;
         }
-        public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { asset = Load(path) }; }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest { asset = Load<T>(path) }; }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+        public static void UnloadUnusedAssets() { }
     }
 
     public enum SystemLanguage
@@ -70,22 +50,13 @@ namespace UnityEngine
         Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
     public static class Application
     {
         public static string persistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "persistent");
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static string version { get; set; } = "1.0";
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
-        public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static void Quit() { }
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
@@ -100,11 +71,9 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
-        public static bool fullScreen { get; set; } = true;
-        public static float dpi { get; set; } = 400f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
     }
 
     public static class QualitySettings
@@ -112,7 +81,6 @@ namespace UnityEngine
         public static float lodBias { get; set; } = 1f;
         public static int qualityLevel { get; private set; } = 3;
         public static void SetQualityLevel(int index) { qualityLevel = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { qualityLevel = index; }
     }
 
     public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
@@ -148,30 +116,12 @@ namespace UnityEngine
         public static void UpdateEnvironment() { }
     }
 
-    public enum LightmapsMode { NonDirectional = 0, CombinedDirectional = 1 }
-
-    public class LightmapData
-    {
-        public Texture2D lightmapColor { get; set; }
-        public Texture2D lightmapDir { get; set; }
-        public Texture2D shadowMask { get; set; }
-    }
-
-    public static class LightmapSettings
-    {
-        public static LightmapData[] lightmaps { get; set; } = new LightmapData[0];
-        public static LightmapsMode lightmapsMode { get; set; } = LightmapsMode.CombinedDirectional;
-    }
-
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -179,11 +129,10 @@ namespace UnityEngine
     {
         static Touch[] touches = new Touch[0];
         public static Vector3 acceleration { get; set; }
-        public static Vector3 mousePosition { get; set; }
         public static int touchCount { get { return touches.Length; } }
         public static Touch GetTouch(int index) { return touches[index]; }
         public static void SetTouches(params Touch[] value) { touches = value ?? new Touch[0]; }
-        internal static void Reset() { touches = new Touch[0]; acceleration = Vector3.zero; mousePosition = Vector3.zero; }
+        internal static void Reset() { touches = new Touch[0]; acceleration = Vector3.zero; }
     }
 
     public static class Gizmos
@@ -209,7 +158,6 @@ namespace UnityEngine
             names.Add(name);
             return names.Count - 1;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
@@ -220,9 +168,8 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int AllLayers = -1;
         // No physics engine: a collider counts when its object's position lies within the capsule.
-        public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask = AllLayers)
+        public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask)
         {
             Vector3 seg = point1 - point0;
             float len2 = seg.sqrMagnitude;
@@ -298,13 +245,7 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         // Scenes are not written: a load gives a blank placeholder root named after the scene.
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.Placeholder(sceneName); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadScene(sceneName, mode);
-            return new AsyncOperation();
-        }
     }
 }
 
