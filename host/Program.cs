@@ -146,7 +146,7 @@ public static class Host
     // Components already on the object; a lookup here must not add what a placeholder lacks.
     static T Get<T>(Transform t) where T : Component
     {
-        T[] all = t.GetComponents<T>();
-        return all.Length > 0 ? all[0] : null;
+        T component;
+        return t.TryGetComponent(out component) ? component : null;
     }
 }

@@ -121,7 +121,7 @@ public class UIHUDPopupPanel : UIPanel
             img.color = userColor;
             //need to sort score outline to first
             Outline[] outlines = SettlementDlg.TxRankNOScore[i].transform.GetComponents<Outline>();
-            outlines[1].effectColor = userColor;
+            outlines[outlines.Length - 1].effectColor = userColor;
           
         }
 

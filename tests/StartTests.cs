@@ -56,7 +56,8 @@ public class StartTests
         {
             Startup startup = GameRun.Start(lua: true);
             Assert.Contains("main 42", output.ToString());
-            Assert.Empty(startup.GetComponents<Main>());
+            Main main;
+            Assert.False(startup.TryGetComponent(out main));
         }
         finally
         {

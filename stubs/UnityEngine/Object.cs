@@ -50,10 +50,6 @@ namespace UnityEngine
         }
 
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] types) : this(name, types.Contains(typeof(RectTransform)))
-        {
-            foreach (Type t in types) if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
-        }
         internal GameObject(string name, bool rect)
         {
             this.name = name;
@@ -91,8 +87,7 @@ namespace UnityEngine
             if (before != after) EngineLoop.ActiveChanged(this, after);
         }
 
-        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(Type type) { return AddComponentInternal(type, 0); }
+        public T AddComponent<T>() where T : Component { return (T)AddComponentInternal(typeof(T), 0); }
         // blank: 0 none, 1 a placeholder's fetched component (all blanks), 2 a component that a blank field holds
         internal Component AddComponentInternal(Type type, int blank)
         {
@@ -111,7 +106,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in components)
                 if (type.IsInstanceOfType(c) && !c.destroyed) { Blanks.Complete(c); return c; }
@@ -119,7 +114,17 @@ namespace UnityEngine
                 return AddComponentInternal(type, 1);
             return null;
         }
-        public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
+        // A placeholder answers for a component that it lacks as GetComponent does: with one blank.
+        public T[] GetComponents<T>()
+        {
+            if (placeholder && !components.Any(c => c is T && !c.destroyed)) GetComponent(typeof(T));
+            return components.Where(c => !c.destroyed).OfType<T>().ToArray();
+        }
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+            return component != null;
+        }
 
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>()
@@ -161,8 +166,8 @@ namespace UnityEngine
         public Transform transform { get { return gameObjectField?.transform; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
+        public bool TryGetComponent<T>(out T component) { return gameObject.TryGetComponent(out component); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
     }
