@@ -74,28 +74,44 @@ public static class Host
             CrossPlatformInputManager.SetAxis(rest.Substring(0, cut), float.Parse(rest.Substring(cut + 1)));
             return "ok";
         }
-        Transform target = panels == null || words.Length < 2 ? null : Lookup(panels, words[1]);
-        if (target == null) { return "no such object: " + (words.Length > 1 ? words[1] : string.Empty); }
+        // A path may hold spaces ("Scroll View"): tap takes the rest of the line, set the shortest
+        // leading part that names an object and then the value.
+        string line = words.Length < 2 ? string.Empty : words.Length == 2 ? words[1] : words[1] + " " + words[2];
+        string path = line, value = null;
+        for (int cut = line.IndexOf(' '); words[0] == "set" && value == null && cut >= 0 && panels != null; cut = line.IndexOf(' ', cut + 1))
+        {
+            if (Lookup(panels, line.Substring(0, cut)) != null) { path = line.Substring(0, cut); value = line.Substring(cut + 1); }
+        }
+        Transform target = panels == null || path.Length == 0 ? null : Lookup(panels, path);
+        if (target == null) { return "no such object: " + path; }
         if (words[0] == "tap")
         {
             Button button = Get<Button>(target);
-            if (button == null || !button.interactable || !Visible(target)) { return "not a button on screen: " + words[1]; }
+            Base.ObjectEventListener pressed = Get<Base.ObjectEventListener>(target);
+            if (button == null && pressed != null && Visible(target))
+            {
+                // A finger on an object that listens for the pointer itself: down, then up.
+                var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+                pressed.OnPointerDown(data);
+                pressed.OnPointerUp(data);
+                return "ok";
+            }
+            if (button == null || !button.interactable || !Visible(target)) { return "not a button on screen: " + path; }
             button.onClick.Invoke();
             return "ok";
         }
-        if (words[0] == "set" && words.Length == 3)
+        if (words[0] == "set" && value != null)
         {
-            string value = words[2];
             if (Get<Toggle>(target) != null) { Get<Toggle>(target).isOn = bool.Parse(value); }
             else if (Get<Slider>(target) != null) { Get<Slider>(target).value = float.Parse(value); }
             else if (Get<InputField>(target) != null) { Get<InputField>(target).text = value; Get<InputField>(target).onEndEdit.Invoke(value); }
-            else { return "not a toggle, slider or input field: " + words[1]; }
+            else { return "not a toggle, slider or input field: " + path; }
             return "ok";
         }
         return "unknown command";
     }
 
-    // What the screen shows: each active text with its path, and each active button in brackets.
+    // What the screen shows: each active text with its path, and each active button (or pressable object) in brackets.
     static void Describe(Transform parent, string path, System.Text.StringBuilder sb)
     {
         for (int i = 0; i < parent.childCount; i++)
@@ -103,7 +119,7 @@ public static class Host
             Transform child = parent.GetChild(i);
             if (!Visible(child)) { continue; }
             string childPath = path.Length == 0 ? child.name : path + "/" + child.name;
-            if (Get<Button>(child) != null) { sb.AppendLine("[" + childPath + "]"); }
+            if (Get<Button>(child) != null || Get<Base.ObjectEventListener>(child) != null) { sb.AppendLine("[" + childPath + "]"); }
             Text text = Get<Text>(child);
             if (text != null && !string.IsNullOrEmpty(text.text)) { sb.AppendLine(childPath + ": " + text.text); }
             TMPro.TextMeshProUGUI richText = Get<TMPro.TextMeshProUGUI>(child);

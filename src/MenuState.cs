@@ -33,7 +33,7 @@ public class MenuState : State
 
     private static readonly int[] MenuPanelIDs =
     {
-        UIMainMenuPanel.ID, UIGaragePanel.ID, UIStorePanel.ID, UIOptionsPanel.ID, UIDailyRewardPanel.ID, UIVideoRewardPanel.ID
+        UICommonPanel.ID, UIMainMenuPanel.ID, UIGaragePanel.ID, UIStorePanel.ID, UIOptionsPanel.ID, UIDailyRewardPanel.ID, UIVideoRewardPanel.ID
     };
 
     public MenuState() : base(ID)
@@ -217,6 +217,8 @@ public class MenuState : State
         PlayerCamera.Cp.StartPlay = false;
         OnRefreshGraphic();
 
+        //等待框和消息框所在的公共面板
+        Game.UIPanelMgr.ShowPanel(UICommonPanel.ID);
         Game.UIPanelMgr.ShowPanel(UIMainMenuPanel.ID);
     }
 }

@@ -531,7 +531,7 @@ public class UIStorePanel : UIPanel
         // 關閉UI樹下所有UI介面
         Game.UIPanelMgr.HidePanel(UIStorePanel.ID);
 
-        if (menuState.CurrentStatus == MenuState.Status.Menu)
+        if (menuState.CurrentStatus == MenuState.Status.MainMenu)
         {
             // 返回UIScafflod
             Game.UIPanelMgr.ShowPanel(UIMainMenuPanel.ID);
@@ -565,7 +565,7 @@ public class UIStorePanel : UIPanel
         // 關閉UI樹下所有UI介面
         Game.UIPanelMgr.HidePanel(UIStorePanel.ID);
 
-        if (menuState.CurrentStatus == MenuState.Status.Menu)
+        if (menuState.CurrentStatus == MenuState.Status.MainMenu)
         {
             // 返回UIScafflod
             Game.UIPanelMgr.ShowPanel(UIMainMenuPanel.ID);

@@ -29,12 +29,12 @@ namespace UnityEngine
         {
             Time.Advance(FixedStep);
             MonoBehaviour[] all = EngineLoop.behaviours.ToArray();
-            foreach (MonoBehaviour mb in all) if (EngineLoop.Runnable(mb)) EngineLoop.EnsureStarted(mb);
-            foreach (string phase in new[] { "FixedUpdate", "Update", "LateUpdate" })
+            foreach (MonoBehaviour mb in all) if (!mb.started && EngineLoop.Runnable(mb)) EngineLoop.EnsureStarted(mb);
+            for (int phase = EngineLoop.FixedUpdate; phase <= EngineLoop.LateUpdate; phase++)
             {
-                if (phase == "LateUpdate") AI.NavMeshAgent.StepAll(Time.deltaTime);
+                if (phase == EngineLoop.LateUpdate) AI.NavMeshAgent.StepAll(Time.deltaTime);
                 foreach (MonoBehaviour mb in all)
-                    if (EngineLoop.Runnable(mb))
+                    if (EngineLoop.Has(mb, phase) && EngineLoop.Runnable(mb))
                     {
                         EngineLoop.EnsureStarted(mb);
                         if (EngineLoop.Runnable(mb)) EngineLoop.Call(mb, phase);
@@ -68,21 +68,41 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly string[] callbackNames = { "Awake", "OnEnable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnDisable", "OnDestroy" };
+        internal const int Awake = 0, OnEnable = 1, Start = 2, FixedUpdate = 3, Update = 4, LateUpdate = 5, OnDisable = 6, OnDestroy = 7;
+        static readonly Dictionary<Type, Action<MonoBehaviour>[]> callbacks = new Dictionary<Type, Action<MonoBehaviour>[]>();
 
-        internal static void Call(MonoBehaviour mb, string name)
+        // The type's private or public callback of that name (found once per type), called with exceptions logged.
+        static Action<MonoBehaviour> Find(MonoBehaviour mb, int phase)
         {
-            MethodInfo m;
-            Type type = mb.GetType();
-            if (!methods.TryGetValue((type, name), out m))
+            if (mb.callbacks == null)
             {
-                for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                    m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                methods[(type, name)] = m;
+                Type type = mb.GetType();
+                if (!callbacks.TryGetValue(type, out mb.callbacks))
+                    callbacks[type] = mb.callbacks = callbackNames.Select(n => Compile(type, n)).ToArray();
             }
-            if (m == null) return;
-            try { m.Invoke(mb, null); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            return mb.callbacks[phase];
+        }
+
+        internal static bool Has(MonoBehaviour mb, int phase) { return !mb.started || Find(mb, phase) != null; }
+
+        internal static void Call(MonoBehaviour mb, int phase)
+        {
+            Action<MonoBehaviour> call = Find(mb, phase);
+            if (call == null) return;
+            try { call(mb); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
+
+        static Action<MonoBehaviour> Compile(Type type, string name)
+        {
+            MethodInfo m = null;
+            for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            if (m == null) return null;
+            var p = System.Linq.Expressions.Expression.Parameter(typeof(MonoBehaviour));
+            var body = System.Linq.Expressions.Expression.Call(System.Linq.Expressions.Expression.Convert(p, m.DeclaringType), m);
+            return System.Linq.Expressions.Expression.Lambda<Action<MonoBehaviour>>(body, p).Compile();
         }
 
         internal static bool Runnable(MonoBehaviour mb)
@@ -94,7 +114,7 @@ namespace UnityEngine
         {
             if (mb.started) return;
             mb.started = true;
-            Call(mb, "Start");
+            Call(mb, Start);
         }
 
         internal static void Added(Component c)
@@ -109,12 +129,12 @@ namespace UnityEngine
             if (!mb.awoken)
             {
                 mb.awoken = true;
-                Call(mb, "Awake");
+                Call(mb, Awake);
             }
             if (mb.enabledField && !mb.enabledCalled && !mb.destroyed && mb.gameObject.activeInHierarchy)
             {
                 mb.enabledCalled = true;
-                Call(mb, "OnEnable");
+                Call(mb, OnEnable);
             }
         }
 
@@ -122,7 +142,7 @@ namespace UnityEngine
         {
             if (!mb.enabledCalled) return;
             mb.enabledCalled = false;
-            Call(mb, "OnDisable");
+            Call(mb, OnDisable);
         }
 
         static IEnumerable<MonoBehaviour> Hierarchy(GameObject g, bool activeOnly)
@@ -186,7 +206,7 @@ namespace UnityEngine
                 if (comp is MonoBehaviour mb)
                 {
                     if (mb.gameObject.inScene) Sleep(mb);
-                    if (mb.awoken) Call(mb, "OnDestroy");
+                    if (mb.awoken) Call(mb, OnDestroy);
                     behaviours.Remove(mb);
                 }
                 comp.destroyed = true;

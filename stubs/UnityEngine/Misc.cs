@@ -176,7 +176,7 @@ namespace UnityEngine
             var hits = new List<Collider>();
             foreach (GameObject g in EngineLoop.objects.ToList())
             {
-                if (!g.inScene || !g.activeInHierarchy || (layerMask & (1 << g.layer)) == 0) continue;
+                if ((layerMask & (1 << g.layer)) == 0 || !g.inScene || !g.activeInHierarchy) continue;
                 Vector3 p = g.transform.position;
                 float t = len2 > 0f ? Mathf.Clamp01(Vector3.Dot(p - point0, seg) / len2) : 0f;
                 if ((point0 + seg * t - p).magnitude > radius) continue;

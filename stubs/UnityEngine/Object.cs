@@ -192,5 +192,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started, enabledCalled;
+        internal Action<MonoBehaviour>[] callbacks;
     }
 }
