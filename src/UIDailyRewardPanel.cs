@@ -308,6 +308,18 @@ public class UIDailyRewardPanel : UIPanel
         }
     }
 
+    public override void Update()
+    {
+        var t = Mathf.FloorToInt(Time.realtimeSinceStartup);
+        if (t != _countDownSecond)
+        {
+            _countDownSecond = t;
+            UpdateCountDown();
+        }
+    }
+
+    private int _countDownSecond = -1;
+
     /// <summary>
     /// 每秒更新倒计时
     /// </summary>
@@ -331,6 +343,7 @@ public class UIDailyRewardPanel : UIPanel
             }
             else if(i > signIndex)
             {
+                _objItemWaitList[i].SetActive(!_objItemStatusList1[i].activeSelf);
                 if(_canSignOn)
                 {
                     var showH = h + (i - signIndex - 2) * 24;

@@ -230,6 +230,14 @@ public class MenuTests
         GameRun.Tap(Bottom + "/Button-DailyReward");
         Assert.False(Shown(Daily + "Item_1/Result/Button-Get"));
         Assert.Equal("Tomorrow", GameRun.Text(Daily + "Item_1/Result/Status/Text"));
+
+        // The countdown to the next sign-on runs on the items after it, a day apart.
+        Engine.Run(1.1f);
+        Assert.True(Shown(Daily + "Item_2/Result/WaitTime"));
+        string[] next = GameRun.Text(Daily + "Item_2/Result/WaitTime/Text").Split(" : ");
+        string[] later = GameRun.Text(Daily + "Item_3/Result/WaitTime/Text").Split(" : ");
+        Assert.Equal(int.Parse(next[0]) + 24, int.Parse(later[0]));
+        Assert.Equal(next[1] + next[2], later[1] + later[2]);
     }
 
     [Fact]
