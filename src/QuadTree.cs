@@ -79,7 +79,7 @@ public class QuadTree<T>
         {
             if (current.X == x)
             {
-                return null;
+                return current.Y == y ? current : null;
             }
             else if (current.X > x)
             {

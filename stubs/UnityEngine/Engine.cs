@@ -150,7 +150,7 @@ namespace UnityEngine
             var result = new List<MonoBehaviour>();
             void Walk(Transform t)
             {
-                if (activeOnly && !t.gameObject.activeSelfField) return;
+                if (activeOnly && t != g.transform && !t.gameObject.activeSelfField) return;
                 result.AddRange(t.gameObject.components.OfType<MonoBehaviour>());
                 foreach (Transform c in t.children) Walk(c);
             }
