@@ -213,7 +213,6 @@ public class GameRule
             {
                 FinalScore = Players[i].BeKilled ? 0 : playState.CpUser.Force;
                 FinalRank = i + 1;
-                break;
             }
         }
     }
@@ -257,7 +256,7 @@ public class GameRule
 
         if (killed.UID == playState.CpUser.UID)
         {
-            if (killer.UID == playState.CpUser.UID)
+            if (killer.UID != playState.CpUser.UID)
             {
                 hudPanel.TogglePromptGameOver(true, OverType.BeKilled);
             }

@@ -27,6 +27,7 @@ public class PlayState : State
     private LocalData localData;
     private ProgressData progressData;
     private UIHUDPanel hudPanel;
+    private GameObject _settlementDlg;
 
     public PlayState() : base(ID)
     {
@@ -151,6 +152,18 @@ public class PlayState : State
             gameRule.OnIdle();
         }
         NPCManager.Instance.OnIdle();
+
+        //结算时对局停下: 排名和奖励不再变
+        if (_settlementDlg != null && _settlementDlg.activeSelf)
+        {
+            _settlementDlg = null;
+            NPCManager.Instance.Pause();
+            List<Character> characters = CharacterManager.Instance.Characters;
+            for (int i = 0; i < characters.Count; i++)
+            {
+                characters[i].Pause();
+            }
+        }
     }
 
     public override void OnRefreshGraphic()
@@ -161,8 +174,11 @@ public class PlayState : State
         }
     }
 
+    //同一车型只预载一次
     private void AddLoadTask(Task task)
     {
+        if (_loadTasks.Contains(task))
+            return;
         _loadTasks.Add(task);
         _taskMgr.AddTask(task);
     }
@@ -220,11 +236,14 @@ public class PlayState : State
     private void PlayState_OnUserCreated(int uid)
     {
         CpUser = CharacterManager.Instance.GetCharacter(uid);
+        CpUser.ChangeColor(CpUser.Setting.PaintColor);
     }
 
     private void PlayState_OnOtherPlayerCreated(int uid)
     {
-        OtherPlayers.Add(CharacterManager.Instance.GetCharacter(uid));
+        Character character = CharacterManager.Instance.GetCharacter(uid);
+        character.ChangeColor(character.Setting.PaintColor);
+        OtherPlayers.Add(character);
     }
 
     private void PlayState_OnNPCInited()
@@ -250,7 +269,8 @@ public class PlayState : State
         Game.UIPanelMgr.ShowPanel(UIHUDPanel.ID);
         Game.UIPanelMgr.ShowPanel(UIHUDPopupPanel.ID);
         //结算窗口在结束时才显示
-        Game.UIPanelMgr.PanelRoot.Find("UIHUDPopupPanel/SettlementDlg").gameObject.SetActive(false);
+        _settlementDlg = Game.UIPanelMgr.PanelRoot.Find("UIHUDPopupPanel/SettlementDlg").gameObject;
+        _settlementDlg.SetActive(false);
 
         hudPanel.BeginCountdown(3, 1f, () =>
         {
