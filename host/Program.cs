@@ -63,7 +63,7 @@ public static class Host
         if (words[0] == "screen")
         {
             var sb = new System.Text.StringBuilder();
-            if (panels != null) { Describe(panels, string.Empty, sb); }
+            if (panels != null) { Describe(panels.parent, string.Empty, sb); }
             return sb.ToString().TrimEnd();
         }
         if (words[0] == "axis" && words.Length == 3)
@@ -118,6 +118,8 @@ public static class Host
         {
             Transform child = parent.GetChild(i);
             if (!Visible(child)) { continue; }
+            // The panels' root and the loading panel beside it: paths start below that root.
+            if (child == Game.UIPanelMgr.PanelRoot) { Describe(child, path, sb); continue; }
             string childPath = path.Length == 0 ? child.name : path + "/" + child.name;
             if (Get<Button>(child) != null || Get<Base.ObjectEventListener>(child) != null) { sb.AppendLine("[" + childPath + "]"); }
             Text text = Get<Text>(child);
@@ -135,11 +137,12 @@ public static class Host
     static bool Visible(Transform t)
     {
         Transform panels = Game.UIPanelMgr.PanelRoot;
-        for (; t != null && t != panels; t = t.parent)
+        for (; t != null && t != panels.parent; t = t.parent)
         {
             if (!t.gameObject.activeSelf) { return false; }
             Animator animator = Get<Animator>(t);
-            if (animator != null && !animator.GetBool("Show") && (t.parent == panels || animator.HasParameter("Show"))) { return false; }
+            bool panel = t.parent == panels || t.parent == panels.parent;
+            if (animator != null && !animator.GetBool("Show") && (panel || animator.HasParameter("Show"))) { return false; }
         }
         return true;
     }
