@@ -179,7 +179,7 @@ public class RoundTests
         Assert.Equal(Utility.GetFormatTime_FromSeconds(GlobalSetting.Countdown), GameRun.Text(Round.Hud + "Info/Countdown/Text-Value"));
         Engine.Run(10f);
         Assert.Equal(Utility.GetFormatTime_FromSeconds(GlobalSetting.Countdown - 10), GameRun.Text(Round.Hud + "Info/Countdown/Text-Value"));
-        Assert.Equal("0", GameRun.Text(Round.Hud + "Info/Kill/Text-Score"));
+        Assert.Equal(ps.gameRule.KillValue.ToString(), GameRun.Text(Round.Hud + "Info/Kill/Text-Score"));
 
         Engine.Run(2f - Time.frameCount % 100 * Engine.FixedStep);
         List<GameRule.Player> players = ps.gameRule.Players;
@@ -301,7 +301,7 @@ public class RoundTests
         Round.Play(true);
         Assert.Equal(5, Round.NameTags().Count);
         Assert.False(Round.Active(Round.Dlg));
-        Assert.Equal("0", GameRun.Text(Round.Hud + "Info/Kill/Text-Score"));
+        Assert.Equal(ps.gameRule.KillValue.ToString(), GameRun.Text(Round.Hud + "Info/Kill/Text-Score"));
         Assert.InRange(ps.gameRule.Countdown, GlobalSetting.Countdown - 1, GlobalSetting.Countdown);
         Assert.InRange(CharacterManager.Instance.Characters.Count, 5 + 90, 5 + 2 * 99);
     }

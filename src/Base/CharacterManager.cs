@@ -75,21 +75,25 @@ namespace Base
 
             _characters.Remove(character);
             _uidCharacters.Remove(uid);
-            if (character.GridNode != null)
-                character.GridNode.UnitIDs.Remove(uid);
-            GameObject.Destroy(character.ThisTransform.gameObject);
+            Release(character);
         }
 
         public void DestroyAll()
         {
             for (int i = 0; i < _characters.Count; i++)
             {
-                if (_characters[i].GridNode != null)
-                    _characters[i].GridNode.UnitIDs.Remove(_characters[i].UID);
-                GameObject.Destroy(_characters[i].ThisTransform.gameObject);
+                Release(_characters[i]);
             }
             _characters.Clear();
             _uidCharacters.Clear();
+        }
+
+        //离开网格并销毁物体
+        private void Release(Character character)
+        {
+            if (character.GridNode != null)
+                character.GridNode.UnitIDs.Remove(character.UID);
+            GameObject.Destroy(character.ThisTransform.gameObject);
         }
 
         // Characters created during the loop (a convoy growing) are ticked in the same frame.

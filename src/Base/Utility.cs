@@ -84,10 +84,7 @@ namespace Base
         {
             Wait wait = new Wait();
             wait.EndTime = Time.time + seconds;
-            wait.Callback = callback;
-            wait.Result = new AsyncResult();
-            wait.Result.AsyncState = state;
-            _waits.Add(wait);
+            AddWait(wait, callback, state);
         }
 
         //frames帧后回调(至少1帧), 由Core.Update驱动
@@ -95,10 +92,7 @@ namespace Base
         {
             Wait wait = new Wait();
             wait.Frames = Math.Max(1, frames);
-            wait.Callback = callback;
-            wait.Result = new AsyncResult();
-            wait.Result.AsyncState = state;
-            _waits.Add(wait);
+            AddWait(wait, callback, state);
         }
 
         //设置物体及其所有子物体的层
@@ -150,6 +144,14 @@ namespace Base
         internal static void ClearWaits()
         {
             _waits.Clear();
+        }
+
+        private static void AddWait(Wait wait, Action<AsyncResult> callback, object state)
+        {
+            wait.Callback = callback;
+            wait.Result = new AsyncResult();
+            wait.Result.AsyncState = state;
+            _waits.Add(wait);
         }
 
         private static string GetDataPath(string key)

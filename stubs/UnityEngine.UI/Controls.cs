@@ -2,7 +2,6 @@
 // They keep their values and raise their events: a tap is Button.OnPointerClick (or onClick.Invoke()); Toggle.isOn
 // raises onValueChanged and turns the other toggles of its group off; Slider.value is clamped and raises
 // onValueChanged on a change; InputField.text raises onValueChanged, and ending an edit is onEndEdit.Invoke(text).
-using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -89,15 +88,13 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
 
         public SliderEvent onValueChanged = new SliderEvent();
-        float valueField, minField, maxField = 1f;
+        float valueField;
 
-        public float minValue { get { return minField; } set { minField = value; Set(valueField); } }
-        public float maxValue { get { return maxField; } set { maxField = value; Set(valueField); } }
         public float value { get { return valueField; } set { Set(value); } }
 
         void Set(float v)
         {
-            v = Mathf.Clamp(v, Math.Min(minField, maxField), Math.Max(minField, maxField));
+            v = Mathf.Clamp01(v);
             if (v == valueField) return;
             valueField = v;
             onValueChanged.Invoke(v);

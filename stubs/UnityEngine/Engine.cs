@@ -196,6 +196,7 @@ namespace UnityEngine
                 foreach (Component c in g.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
                 g.transform.parentField?.children.Remove(g.transform);
                 g.transform.parentField = null;
+                Transform.Moved();
                 g.transform.destroyed = true;
                 g.destroyed = true;
                 objects.Remove(g);
@@ -226,12 +227,14 @@ namespace UnityEngine
 
         internal static bool NonSerialized(FieldInfo f) { return f.IsDefined(typeof(NonSerializedAttribute), false); }
 
-        internal static IEnumerable<FieldInfo> SerializedFields(Type type)
+        internal static bool Serialized(FieldInfo f) { return f.IsPublic || f.IsDefined(typeof(SerializeField), true); }
+
+        // The fields that the type and its bases below the engine's component classes declare.
+        internal static IEnumerable<FieldInfo> OwnFields(Type type)
         {
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !NonSerialized(f) && !f.IsLiteral)
-                        yield return f;
+                    if (!f.IsLiteral) yield return f;
         }
 
         // deep: the component itself was fetched, so its object references get blank children too
@@ -248,9 +251,9 @@ namespace UnityEngine
 
         static void FillFields(object target, Type type, Component owner, bool deep, int depth)
         {
-            foreach (FieldInfo f in SerializedFields(type))
+            foreach (FieldInfo f in OwnFields(type))
             {
-                if (f.GetValue(target) != null) continue;
+                if (!Serialized(f) || NonSerialized(f) || f.GetValue(target) != null) continue;
                 object v = Blank(f.FieldType, f.Name, owner, deep, depth);
                 if (v != null) f.SetValue(target, v);
             }
@@ -350,21 +353,14 @@ namespace UnityEngine
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map, Func<Type, bool> allFields)
         {
-            foreach (FieldInfo f in AllFields(src.GetType()))
+            foreach (FieldInfo f in Blanks.OwnFields(src.GetType()))
             {
                 bool all = allFields(f.DeclaringType);
-                if (!all && !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+                if (!all && !Blanks.Serialized(f)) continue;
                 if (Blanks.NonSerialized(f)) continue;
                 object v = CopyValue(f.GetValue(src), map, all);
                 if (v != Skip) f.SetValue(dst, v);
             }
-        }
-
-        static IEnumerable<FieldInfo> AllFields(Type type)
-        {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsLiteral) yield return f;
         }
 
         static object CopyValue(object v, Dictionary<object, object> map, bool standIn)
@@ -417,7 +413,7 @@ namespace UnityEngine
                 {
                     if (bt == typeof(Object) && f.Name != "objName" || Blanks.NonSerialized(f)) continue;
                     bool all = standIn || StandIn(bt);
-                    if (!all && !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+                    if (!all && !Blanks.Serialized(f)) continue;
                     object c = CopyValue(f.GetValue(v), map, all);
                     if (c != Skip) f.SetValue(n, c);
                 }

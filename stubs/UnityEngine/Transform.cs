@@ -13,21 +13,31 @@ namespace UnityEngine
         internal Vector3 localPositionField;
         internal Quaternion localRotationField = Quaternion.identity;
         internal Vector3 localScaleField = Vector3.one;
+        // World position cache: valid while no transform's local values or parent changed (Moved) since it was taken.
+        static long moves = 1;
+        long positionMoves;
+        Vector3 positionCache;
 
-        public Vector3 localPosition { get { return localPositionField; } set { localPositionField = value; } }
-        public Quaternion localRotation { get { return localRotationField; } set { localRotationField = value; } }
-        public Vector3 localScale { get { return localScaleField; } set { localScaleField = value; } }
-        public Vector3 localEulerAngles { get { return localRotationField.eulerAngles; } set { localRotationField = Quaternion.Euler(value); } }
+        internal static void Moved() { moves++; }
+        public Vector3 localPosition { get { return localPositionField; } set { localPositionField = value; Moved(); } }
+        public Quaternion localRotation { get { return localRotationField; } set { localRotationField = value; Moved(); } }
+        public Vector3 localScale { get { return localScaleField; } set { localScaleField = value; Moved(); } }
+        public Vector3 localEulerAngles { get { return localRotationField.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
-            get { return parentField == null ? localPositionField : parentField.TransformPoint(localPositionField); }
-            set { localPositionField = parentField == null ? value : parentField.InverseTransformPoint(value); }
+            get
+            {
+                if (parentField == null) return localPositionField;
+                if (positionMoves != moves) { positionCache = parentField.TransformPoint(localPositionField); positionMoves = moves; }
+                return positionCache;
+            }
+            set { localPosition = parentField == null ? value : parentField.InverseTransformPoint(value); }
         }
         public Quaternion rotation
         {
             get { return parentField == null ? localRotationField : parentField.rotation * localRotationField; }
-            set { localRotationField = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value; }
+            set { localRotation = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale
@@ -63,6 +73,7 @@ namespace UnityEngine
             bool wasActive = gameObject.activeInHierarchy;
             parentField?.children.Remove(this);
             parentField = p;
+            Moved();
             if (p != null)
             {
                 p.children.Add(this);
@@ -72,7 +83,7 @@ namespace UnityEngine
             {
                 position = pos; rotation = rot;
                 Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-                localScaleField = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+                localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             }
             bool isActive = gameObject.activeInHierarchy;
             if (wasActive != isActive) EngineLoop.ActiveChanged(gameObject, isActive);
@@ -107,6 +118,7 @@ namespace UnityEngine
             };
             if (parentField != null) parentField.children[parentField.children.IndexOf(this)] = r;
             foreach (Transform c in children) c.parentField = r;
+            Moved();
             gameObject.components[0] = r;
             destroyed = true;
         }
@@ -119,7 +131,7 @@ namespace UnityEngine
         public Vector2 anchoredPosition
         {
             get { return new Vector2(localPositionField.x, localPositionField.y); }
-            set { localPositionField = new Vector3(value.x, value.y, localPositionField.z); }
+            set { localPosition = new Vector3(value.x, value.y, localPositionField.z); }
         }
     }
 }
