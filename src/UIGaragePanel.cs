@@ -147,6 +147,7 @@ public class UIGaragePanel : UIPanel
     _btRight = PanelObj.Find("Middle/BT_Right").GetComponent<Button>();
     _btRight.onClick.AddListener(UIGaragePanel_OnBtRight);
 
+    _tgMenuTuning.onValueChanged.AddListener(UIGaragePanel_OnTgTuning);
     _tgMenuPaintColor.onValueChanged.AddListener(UIGaragePanel_OnTgPaintColor);
 
     _ubwCar = new UIUnlockBuyWidget();
@@ -412,6 +413,14 @@ public class UIGaragePanel : UIPanel
           menuState.RefreshCurrentCharacter();
         }
       });
+    }
+  }
+
+  private void UIGaragePanel_OnTgTuning(bool isOn)
+  {
+    if (isOn == true) {
+      _objPaintColor.SetActive(false);
+      _objAttribute.SetActive(true);
     }
   }
 

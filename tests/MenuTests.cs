@@ -31,6 +31,11 @@ public class MenuTests
         Engine.Run(0.1f);
     }
 
+    static string[] ShownStorePages()
+    {
+        return Array.FindAll(new[] { "CopperPanel", "SilverPanel", "GoldPanel", "OtherPanel" }, page => Shown("UIStorePanel/StorePanel/Middle/" + page));
+    }
+
     internal static bool Has(int carAssetID)
     {
         int index;
@@ -65,6 +70,7 @@ public class MenuTests
         GameRun.Tap(Options + "/Panels/ControlPanel/Content/Button-Item1");
         GameRun.Tap(Options + "/Menu/Button-Graphics");
         Set(Options + "/Panels/GraphicsPanel/Scroll View/Viewport/Content/Auto/Toggle", false);
+        Set(Options + "/Panels/GraphicsPanel/Scroll View/Viewport/Content/TG_Item0", true);
         Set(Options + "/Panels/GraphicsPanel/Scroll View/Viewport/Content/TG_Item1", true);
         GameRun.Tap(Options + "/Menu/Button-Language");
         Set(Options + "/Panels/LanguagePanel/Scroll View/Viewport/Content/TG_Item2", true);
@@ -78,6 +84,14 @@ public class MenuTests
         Assert.Equal(1, saved.GraphicsQuality);
         Assert.False(saved.GraphicsAuto);
         Assert.Equal(LocalizationCfg.Key.Traditional_Chinese, saved.Language);
+
+        // The choices are rows: a choice turned on before can be chosen again.
+        Set(Options + "/Panels/GraphicsPanel/Scroll View/Viewport/Content/TG_Item0", true);
+        Set(Options + "/Panels/LanguagePanel/Scroll View/Viewport/Content/TG_Item0", true);
+        saved = App.LoadArchive<LocalArchive>("local");
+        Assert.Equal(0, saved.GraphicsQuality);
+        Assert.Equal(LocalizationCfg.Key.English, saved.Language);
+        Assert.Equal("Options", GameRun.Text("UIOptionsPanel/Frame/Top/Title/Text"));
 
         GameRun.Tap("UIOptionsPanel/BT_Back");
         Assert.False(GameRun.Panel<UIOptionsPanel>(UIOptionsPanel.ID).IsShowing);
@@ -120,6 +134,9 @@ public class MenuTests
         Set(Garage + "/CarInfo/Menu/TG_PaintColor", true);
         Assert.True(Shown(Garage + "/CarInfo/PaintColor"));
         Assert.False(Shown(Garage + "/CarInfo/Attribute"));
+        Set(Garage + "/CarInfo/Menu/TG_Tuning", true);
+        Assert.True(Shown(Garage + "/CarInfo/Attribute/Upgrade/Count/Button"));
+        Assert.False(Shown(Garage + "/CarInfo/PaintColor"));
         GameRun.Tap("UIGaragePanel/Top/Title/BT_Back");
         Assert.True(Shown(Bottom));
         Assert.Equal(2, Player.Archive.CurrentCarAssetID);
@@ -155,6 +172,10 @@ public class MenuTests
         UIStorePanel store = GameRun.Panel<UIStorePanel>(UIStorePanel.ID);
         Assert.True(store.IsShowing);
         Assert.True(GameRun.Find("UIStorePanel/StorePanel/Bottom/Menu/TG_Gold").GetComponent<Toggle>().isOn);
+        Assert.Equal(new[] { "GoldPanel" }, ShownStorePages());
+        Set("UIStorePanel/StorePanel/Bottom/Menu/TG_Silver", true);
+        Assert.Equal(new[] { "SilverPanel" }, ShownStorePages());
+        Set("UIStorePanel/StorePanel/Bottom/Menu/TG_Gold", true);
         string item = "UIStorePanel/StorePanel/Middle/GoldPanel/Scroll View/Viewport/Content/Item_10";
         Assert.Equal("10 <sprite=2>", Rich(item + "/Title/Currency/Text"));
         Assert.Equal(Base.Core.IAPMgr.GetInfo(GlobalSetting.IAP_ID, "store.gold1").Price, GameRun.Text(item + "/Price/Text"));

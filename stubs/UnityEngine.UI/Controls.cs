@@ -2,6 +2,9 @@
 // They keep their values and raise their events: a tap is Button.OnPointerClick (or onClick.Invoke()); Toggle.isOn
 // raises onValueChanged and turns the other toggles of its group off; Slider.value is clamped and raises
 // onValueChanged on a change; InputField.text raises onValueChanged, and ending an edit is onEndEdit.Invoke(text).
+// A toggle that a placeholder supplies joins the group of its parent, the row that the missing layout holds. When
+// one of that row turns on, every other one is turned off and told so, even one already off: a placeholder does not
+// hold which page starts shown.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -49,6 +52,16 @@ namespace UnityEngine.UI
             }
         }
 
+        // A placeholder's toggle joins its parent's row. The row lets a toggle switch off, so one alone in it still can.
+        internal void JoinRow()
+        {
+            ToggleGroup row = transform.parent != null ? transform.parent.GetComponent<ToggleGroup>() : null;
+            if (row == null) return;
+            row.placeholderRow = true;
+            row.allowSwitchOff = true;
+            group = row;
+        }
+
         public bool isOn
         {
             get { return isOnField; }
@@ -70,6 +83,7 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         readonly List<Toggle> toggles = new List<Toggle>();
+        internal bool placeholderRow;
         public bool allowSwitchOff { get; set; }
 
         public void RegisterToggle(Toggle toggle) { if (!toggles.Contains(toggle)) toggles.Add(toggle); }
@@ -79,7 +93,11 @@ namespace UnityEngine.UI
         public void NotifyToggleOn(Toggle toggle)
         {
             foreach (Toggle t in toggles.ToArray())
-                if (t != toggle && t != null) t.isOn = false;
+                if (t != toggle && t != null)
+                {
+                    if (t.isOn) t.isOn = false;
+                    else if (placeholderRow) t.onValueChanged.Invoke(false);
+                }
         }
     }
 

@@ -101,6 +101,7 @@ namespace UnityEngine
             c.gameObjectField = this;
             components.Add(c);
             if (blank != 0) Blanks.Fill(c, blank == 1);
+            if (blank != 0 && c is UI.Toggle toggle) toggle.JoinRow();
             EngineLoop.Added(c);
             return c;
         }
