@@ -77,14 +77,9 @@ public static class Round
         }
     }
 
-    public static bool Active(string path)
-    {
-        return GameRun.Find(path).gameObject.activeInHierarchy;
-    }
-
     public static string Reward(int row)
     {
-        return GameRun.Find(Dlg + "Frame/Content/Rank/Player_NO." + row + "/Currency/Text").GetComponent<TMPro.TextMeshProUGUI>().text;
+        return MenuTests.Rich(Dlg + "Frame/Content/Rank/Player_NO." + row + "/Currency/Text");
     }
 
     public static List<Transform> NameTags()
@@ -126,7 +121,7 @@ public class RoundTests
         Assert.True(GameRun.Panel<UIHUDPanel>(UIHUDPanel.ID).IsShowing);
         // At the blank level's one spawn point the last player placed meets the new convoy at once.
         Assert.InRange(ps.CpUser.Force, followers + 1, followers == 0 ? 1 : followers + 9);
-        Assert.False(Round.Active(Round.Dlg));
+        Assert.False(MenuTests.Shown(Round.Dlg));
         Vector3 at = ps.CpUser.ThisTransform.position;
         Assert.True(CharacterManager.Instance.Characters.Count(c => c.Leader == ps.CpUser && c.FormationSite != null
             && (c.ThisTransform.position - at - new Vector3(c.FormationSite.X, 0, c.FormationSite.Y)).magnitude < 0.01f) >= followers);
@@ -139,7 +134,7 @@ public class RoundTests
         }
         Engine.Run(0.1f);
         Assert.True(ps.CpUser.CanControl && ps.OtherPlayers.All(p => p.CanControl));
-        Assert.True(Round.Active(Round.Hud + "Info"));
+        Assert.True(MenuTests.Shown(Round.Hud + "Info"));
         Assert.True(ps.gameRule.Countdown < GlobalSetting.Countdown);
     }
 
@@ -214,12 +209,12 @@ public class RoundTests
         var playerData = (PlayerData)Framework.Model.GetData(PlayerData.ID);
         int copper = playerData.Archive.CurrencyCopper;
         Engine.Run(GlobalSetting.Countdown - 3f);
-        Assert.False(Round.Active(Round.Dlg));
+        Assert.False(MenuTests.Shown(Round.Dlg));
         Engine.Run(3.1f);
         Assert.Equal(LocalizationCfg.GetContent(8013), GameRun.Text(Round.Hud + "PromptPanel/GameOver/Text-Result"));
         Engine.Run(GlobalSetting.DieDuration);
 
-        Assert.True(Round.Active(Round.Dlg));
+        Assert.True(MenuTests.Shown(Round.Dlg));
         Assert.Equal(LocalizationCfg.GetContent(8013), GameRun.Text(Round.Dlg + "Frame/Title/Text-Result"));
         int[] rewards = { 30, 20, 10, 1, 1 };
         for (int i = 0; i < 5; i++)
@@ -233,7 +228,7 @@ public class RoundTests
         int rank = ps.gameRule.FinalRank;
         Assert.Same(ps.CpUser, ps.gameRule.Players[rank - 1].Character);
         Assert.Equal(ps.CpUser.Force, ps.gameRule.FinalScore);
-        Assert.True(Round.Active(Round.Dlg + "Frame/Content/TX_NewRecord"));
+        Assert.True(MenuTests.Shown(Round.Dlg + "Frame/Content/TX_NewRecord"));
 
         Engine.Run(5f);
         Assert.Equal(ps.gameRule.FinalScore, ps.CpUser.Force);
@@ -242,7 +237,7 @@ public class RoundTests
         GameRun.Tap(Round.Dlg + "BT_ExtraReward", 1.1f);
         int paid = rewards[rank - 1] * 2 + GlobalSetting.ExtraRewardCount;
         Assert.Equal(paid + " <sprite=0>", Round.Reward(rank));
-        Assert.False(Round.Active(Round.Dlg + "Frame/BT_DoubleReward") || Round.Active(Round.Dlg + "BT_ExtraReward"));
+        Assert.False(MenuTests.Shown(Round.Dlg + "Frame/BT_DoubleReward") || MenuTests.Shown(Round.Dlg + "BT_ExtraReward"));
 
         TextWriter console = Console.Out;
         var output = new StringWriter();
@@ -277,7 +272,7 @@ public class RoundTests
         Assert.Same(ps.CpUser, ps.gameRule.Players[rank - 1].Character);
         Assert.Equal("--", GameRun.Text(Round.Dlg + "Frame/Content/Rank/Player_NO." + rank + "/Text-Score"));
         Assert.Equal(0, ps.gameRule.FinalScore);
-        Assert.False(Round.Active(Round.Dlg + "Frame/Content/TX_NewRecord"));
+        Assert.False(MenuTests.Shown(Round.Dlg + "Frame/Content/TX_NewRecord"));
         Assert.DoesNotContain(Round.NameTags(), t => t.name == "PlayerHUDPrefab_" + ps.CpUser.UID);
     }
 
@@ -300,7 +295,7 @@ public class RoundTests
 
         Round.Play(true);
         Assert.Equal(5, Round.NameTags().Count);
-        Assert.False(Round.Active(Round.Dlg));
+        Assert.False(MenuTests.Shown(Round.Dlg));
         Assert.Equal(ps.gameRule.KillValue.ToString(), GameRun.Text(Round.Hud + "Info/Kill/Text-Score"));
         Assert.InRange(ps.gameRule.Countdown, GlobalSetting.Countdown - 1, GlobalSetting.Countdown);
         Assert.InRange(CharacterManager.Instance.Characters.Count, 5 + 90, 5 + 2 * 99);
