@@ -176,15 +176,20 @@ public class RoundTests
         Assert.Equal(Utility.GetFormatTime_FromSeconds(GlobalSetting.Countdown - 10), GameRun.Text(Round.Hud + "Info/Countdown/Text-Value"));
         Assert.Equal(ps.gameRule.KillValue.ToString(), GameRun.Text(Round.Hud + "Info/Kill/Text-Score"));
 
-        Engine.Run(2f - Time.frameCount % 100 * Engine.FixedStep);
+        // The cars stop as at the settlement, so that no car is absorbed after the HUD ranks them in its frame.
+        Engine.Run(2f - (Time.frameCount % 100 + 1) * Engine.FixedStep);
+        NPCManager.Instance.Pause();
+        CharacterManager.Instance.Characters.ForEach(c => c.Pause());
+        Engine.Frame();
+        Assert.Equal(0, Time.frameCount % 100);
         List<GameRule.Player> players = ps.gameRule.Players;
         for (int i = 0; i < 3; i++)
         {
             string row = Round.Hud + "Info/Rank/Player_NO." + (i + 1) + "/";
             Assert.Equal(players[i].Character.Setting.PaintColor, GameRun.Find(row + "Image-NO").GetComponent<Image>().color);
-            Assert.Equal(players[i].Character.Force.ToString(), GameRun.Text(row + "Text-Score"));
+            Assert.Equal(players[i].BeKilled ? string.Empty : players[i].Character.Force.ToString(), GameRun.Text(row + "Text-Score"));
             Assert.Equal(players[i].Nickname, GameRun.Text(row + "Text-Name"));
-            Assert.True(i == 0 || players[i - 1].Character.Force >= players[i].Character.Force);
+            Assert.True(i == 0 || players[i].BeKilled || !players[i - 1].BeKilled && players[i - 1].Character.Force >= players[i].Character.Force);
         }
 
         List<Transform> tags = Round.NameTags();
