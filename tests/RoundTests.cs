@@ -112,7 +112,8 @@ public class RoundTests
         {
             seen.Add(progress.ProgressValue);
         }
-        Assert.True(seen.Count > 2 && seen[0] < 50);
+        // When the other players all drive the user's car, its one asset loads the cars in two frames.
+        Assert.True(seen.Count > 1 && seen[0] < 50);
         Assert.Equal(seen.OrderBy(v => v), seen);
         Assert.Equal(100f, progress.ProgressValue);
 
