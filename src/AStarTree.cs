@@ -28,6 +28,7 @@ public class AStarTree<T>
         }
         else
         {
+            SideCount = (int)System.Math.Pow(2, stopDepth);
             Root = createNode(Root, 0, 0, 0, SideCount, xv, yv, halfWidth, stopDepth);
         }
     }
@@ -131,49 +132,49 @@ public class AStarTree<T>
         int ye = y;
         float xve = xv + width;
         float yve = yv;
-        current.E = createNode(current.E, level, xe, ye, sideCount, xve, yve, width, stopDepth - 1);
+        current.E = createNode(current.E, level + 1, xe, ye, sideCount, xve, yve, width, stopDepth - 1);
         //西
         int xw = x - sideCount;
         int yw = y;
         float xvw = xv - width;
         float yvw = yv;
-        current.W = createNode(current.W, level, xw, yw, sideCount, xvw, yvw, width, stopDepth - 1);
+        current.W = createNode(current.W, level + 1, xw, yw, sideCount, xvw, yvw, width, stopDepth - 1);
         //南
         int xs = x;
         int ys = y - sideCount;
         float xvs = xv;
         float yvs = yv - width;
-        current.S = createNode(current.S, level, xs, ys, sideCount, xvs, yvs, width, stopDepth - 1);
+        current.S = createNode(current.S, level + 1, xs, ys, sideCount, xvs, yvs, width, stopDepth - 1);
         //北
         int xn = x;
         int yn = y + sideCount;
         float xvn = xv;
         float yvn = yv + width;
-        current.N = createNode(current.N, level, xn, yn, sideCount, xvn, yvn, width, stopDepth - 1);
+        current.N = createNode(current.N, level + 1, xn, yn, sideCount, xvn, yvn, width, stopDepth - 1);
         //西北
         int xwn = x - sideCount;
         int ywn = y + sideCount;
         float xvwn = xv - width;
         float yvwn = yv + width;
-        current.WN = createNode(current.WN, level, xwn, ywn, sideCount, xvwn, yvwn, width, stopDepth - 1);
+        current.WN = createNode(current.WN, level + 1, xwn, ywn, sideCount, xvwn, yvwn, width, stopDepth - 1);
         //东北
         int xen = x + sideCount;
         int yen = y + sideCount;
         float xven = xv + width;
         float yven = yv + width;
-        current.EN = createNode(current.EN, level, xen, yen, sideCount, xven, yven, width, stopDepth - 1);
+        current.EN = createNode(current.EN, level + 1, xen, yen, sideCount, xven, yven, width, stopDepth - 1);
         //西南
         int xws = x - sideCount;
         int yws = y - sideCount;
         float xvws = xv - width;
         float yvws = yv - width;
-        current.WS = createNode(current.WS, level, xws, yws, sideCount, xvws, yvws, width, stopDepth - 1);
+        current.WS = createNode(current.WS, level + 1, xws, yws, sideCount, xvws, yvws, width, stopDepth - 1);
         //东南
         int xes = x + sideCount;
         int yes = y - sideCount;
         float xves = xv + width;
         float yves = yv - width;
-        current.ES = createNode(current.ES, level, xes, yes, sideCount, xves, yves, width, stopDepth - 1);
+        current.ES = createNode(current.ES, level + 1, xes, yes, sideCount, xves, yves, width, stopDepth - 1);
         return current;
     }
 
@@ -182,6 +183,7 @@ public class AStarTree<T>
         if (current.Available)
         {
             current.Available = false;
+            current.Level = level;
             current.Xv = xv;
             current.Yv = yv;
             NodeCount++;
@@ -198,52 +200,54 @@ public class AStarTree<T>
             int ye = y;
             float xve = xv + width;
             float yve = yv;
-            current.E = createNodeFromList(NodeList[xe + SideCount - 1][ye + SideCount - 1], level, xe, ye, sideCount, xve, yve, width, stopDepth - 1);
+            current.E = createNodeFromList(NodeList[xe + SideCount - 1][ye + SideCount - 1], level + 1, xe, ye, sideCount, xve, yve, width, stopDepth - 1);
             //西
             int xw = x - sideCount;
             int yw = y;
             float xvw = xv - width;
             float yvw = yv;
-            current.W = createNodeFromList(NodeList[xw + SideCount - 1][yw + SideCount - 1], level, xw, yw, sideCount, xvw, yvw, width, stopDepth - 1);
+            current.W = createNodeFromList(NodeList[xw + SideCount - 1][yw + SideCount - 1], level + 1, xw, yw, sideCount, xvw, yvw, width, stopDepth - 1);
             //南
             int xs = x;
             int ys = y - sideCount;
             float xvs = xv;
             float yvs = yv - width;
-            current.S = createNodeFromList(NodeList[xs + SideCount - 1][ys + SideCount - 1], level, xs, ys, sideCount, xvs, yvs, width, stopDepth - 1);
+            current.S = createNodeFromList(NodeList[xs + SideCount - 1][ys + SideCount - 1], level + 1, xs, ys, sideCount, xvs, yvs, width, stopDepth - 1);
             //北
             int xn = x;
             int yn = y + sideCount;
             float xvn = xv;
             float yvn = yv + width;
-            current.N = createNodeFromList(NodeList[xn + SideCount - 1][yn + SideCount - 1], level, xn, yn, sideCount, xvn, yvn, width, stopDepth - 1);
+            current.N = createNodeFromList(NodeList[xn + SideCount - 1][yn + SideCount - 1], level + 1, xn, yn, sideCount, xvn, yvn, width, stopDepth - 1);
             //西北
             int xwn = x - sideCount;
             int ywn = y + sideCount;
             float xvwn = xv - width;
             float yvwn = yv + width;
-            current.WN = createNodeFromList(NodeList[xwn + SideCount - 1][ywn + SideCount - 1], level, xwn, ywn, sideCount, xvwn, yvwn, width, stopDepth - 1);
+            current.WN = createNodeFromList(NodeList[xwn + SideCount - 1][ywn + SideCount - 1], level + 1, xwn, ywn, sideCount, xvwn, yvwn, width, stopDepth - 1);
             //东北
             int xen = x + sideCount;
             int yen = y + sideCount;
             float xven = xv + width;
             float yven = yv + width;
-            current.EN = createNodeFromList(NodeList[xen + SideCount - 1][yen + SideCount - 1], level, xen, yen, sideCount, xven, yven, width, stopDepth - 1);
+            current.EN = createNodeFromList(NodeList[xen + SideCount - 1][yen + SideCount - 1], level + 1, xen, yen, sideCount, xven, yven, width, stopDepth - 1);
             //西南
             int xws = x - sideCount;
             int yws = y - sideCount;
             float xvws = xv - width;
             float yvws = yv - width;
-            current.WS = createNodeFromList(NodeList[xws + SideCount - 1][yws + SideCount - 1], level, xws, yws, sideCount, xvws, yvws, width, stopDepth - 1);
+            current.WS = createNodeFromList(NodeList[xws + SideCount - 1][yws + SideCount - 1], level + 1, xws, yws, sideCount, xvws, yvws, width, stopDepth - 1);
             //东南
             int xes = x + sideCount;
             int yes = y - sideCount;
             float xves = xv + width;
             float yves = yv - width;
-            current.ES = createNodeFromList(NodeList[xes + SideCount - 1][yes + SideCount - 1], level, xes, yes, sideCount, xves, yves, width, stopDepth - 1);
+            current.ES = createNodeFromList(NodeList[xes + SideCount - 1][yes + SideCount - 1], level + 1, xes, yes, sideCount, xves, yves, width, stopDepth - 1);
             return current;
         }
-        return null;
+        // A node that another branch built first is linked as it stands; below the last level the
+        // offset is zero and the node is this one again.
+        return stopDepth < 0 ? null : current;
     }
 
     private void preOrderTraverse(AStarTreeNode<T> current)

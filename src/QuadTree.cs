@@ -55,20 +55,20 @@ public class QuadTree<T>
         current = new QuadTreeNode<T>(x, y, halfWidth, value);
         float width = halfWidth * 0.5f;
         //开辟左上角节点
-        short xwn = (short)(x - width);
-        short ywn = (short)(y + width);
+        float xwn = x - width;
+        float ywn = y + width;
         current.WN = createNode(current.WN, xwn, ywn, width, stopDepth - 1);
         //开辟右上角节点
-        short xen = (short)(x + width);
-        short yen = (short)(y + width);
+        float xen = x + width;
+        float yen = y + width;
         current.EN = createNode(current.EN, xen, yen, width, stopDepth - 1);
         //开辟左下角节点
-        short xws = (short)(x - width);
-        short yws = (short)(y - width);
+        float xws = x - width;
+        float yws = y - width;
         current.WS = createNode(current.WS, xws, yws, width, stopDepth - 1);
         //开辟右下角节点
-        short xes = (short)(x + width);
-        short yes = (short)(y - width);
+        float xes = x + width;
+        float yes = y - width;
         current.ES = createNode(current.ES, xes, yes, width, stopDepth - 1);
         return current;
     }

@@ -21,6 +21,13 @@ public class LibraryTests
         Assert.Equal((3f, -5f, 1f), (leaf.X, leaf.Y, leaf.halfWidth));
         Assert.Null(tree.Seach(1, 0));
         Assert.Null(tree.Seach(9, 9));
+
+        // in a tree one unit wide the children sit half a unit off the centre
+        var small = new QuadTree<int>();
+        small.CreateTree(0, 0, 1, 2);
+        QuadTreeNode<int> quarter = small.Seach(0.5f, -0.5f);
+        Assert.Equal((0.5f, -0.5f, 0.5f), (quarter.X, quarter.Y, quarter.halfWidth));
+        Assert.Equal(0.25f, small.Seach(-0.75f, 0.75f).halfWidth);
     }
 
     [Fact]
@@ -48,6 +55,9 @@ public class LibraryTests
         Assert.Equal(49, nodes.Select(n => (n.Xv, n.Yv)).Distinct().Count());
         AStarTreeNode<int> found = tree.Seach(5.5f, 0.5f);
         Assert.Equal((6f, 0f), (found.Xv, found.Yv));
+        // the cell between the centre and the north-east child was built by the east child's branch
+        found = tree.Seach(2.5f, 2.5f);
+        Assert.Equal((2f, 2f), (found.Xv, found.Yv));
     }
 
     class Step : State
