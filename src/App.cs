@@ -135,7 +135,7 @@ public class App : StateMachine
 				// afterwards so the next drop needs another full 5 s.
 				localData.RefreshGraphics(localData.Archive.GraphicsQuality, localData.Archive.GraphicsAuto);
 				OnRefreshGraphic();
-				Debug.LogFormat("[App:AutoGraphicsQuality]", "GraphicsQuality Down : %s", localData.Archive.GraphicsQuality);
+				Debug.LogFormat("[App:AutoGraphicsQuality] GraphicsQuality Down : {0}", localData.Archive.GraphicsQuality);
 				LowFPSDeltaTime = LowFPSCD;
 			}
 		}
@@ -483,13 +483,13 @@ public class App : StateMachine
 				LocalData.Resolution.QualityDefault.Height = 1080;
 			}
 		}
-		if (Screen.orientation == ScreenOrientation.Portrait)
+		if (Screen.orientation == ScreenOrientation.Portrait || Screen.orientation == ScreenOrientation.PortraitUpsideDown)
 		{
-			LocalData.Resolution.QualityDefault.Radio = Screen.height / Screen.width;
+			LocalData.Resolution.QualityDefault.Radio = (float)Screen.height / Screen.width;
 		}
 		else
 		{
-			LocalData.Resolution.QualityDefault.Radio = Screen.width / Screen.height;
+			LocalData.Resolution.QualityDefault.Radio = (float)Screen.width / Screen.height;
 		}
 
 		// Saved language, graphics and audio settings are applied only after both archives exist.

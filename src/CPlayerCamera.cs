@@ -104,7 +104,7 @@ public class CPlayerCamera
 			}
 		} else if (graphicsQuality == 2) {
 			if (CpColorCorrectionCurves != null) {
-				CpColorCorrectionCurves.enabled = false;
+				CpColorCorrectionCurves.enabled = true;
 			}
 			if (CpScreenSpaceAmbientOcclusion != null) {
 				CpScreenSpaceAmbientOcclusion.enabled = false;

@@ -267,10 +267,12 @@ public static class CarCfg
         }
         else
         {
-            int carCount = (cfg[(int)CarCfg.Key.Count] as List<int>)[carArchive.CountIndex];
+            List<int> counts = cfg[(int)CarCfg.Key.Count] as List<int>;
+            int carCount = counts[Mathf.Min(carArchive.CountIndex, counts.Count - 1)];
             float countRating = (float)(carCount - (_firstCarCfg[(int)Key.Count] as List<int>)[0]) / ((_lastCarCfg[(int)Key.Count] as List<int>)[(_lastCarCfg[(int)Key.Count] as List<int>).Count - 1] - (_firstCarCfg[(int)Key.Count] as List<int>)[0]);
 
-            float carTopSpeed = (cfg[(int)CarCfg.Key.TopSpeed] as List<float>)[carArchive.TopSpeedIndex];
+            List<float> topSpeeds = cfg[(int)CarCfg.Key.TopSpeed] as List<float>;
+            float carTopSpeed = topSpeeds[Mathf.Min(carArchive.TopSpeedIndex, topSpeeds.Count - 1)];
             float topSpeedRating = (float)(carTopSpeed - (_firstCarCfg[(int)Key.TopSpeed] as List<float>)[0]) / ((_lastCarCfg[(int)Key.TopSpeed] as List<float>)[(_lastCarCfg[(int)Key.TopSpeed] as List<float>).Count - 1] - (_firstCarCfg[(int)Key.TopSpeed] as List<float>)[0]);
 
             float rating = countRating * 0.5f + topSpeedRating * 0.3f + topSpeedRating * 0.2f;

@@ -213,7 +213,9 @@ public class Character : Unit
             }
             else
             {
-                _request.Progress = 0.9f;
+                // The load's callback may already have run OnCreate, which took the request to 1.
+                if (!_request.IsDone)
+                    _request.Progress = 0.9f;
                 _loadRequest = null;
             }
         }
@@ -312,8 +314,8 @@ public class Character : Unit
 		else
 		{
 			_loadRequest = Core.AssetMgr.LoadResourcesAsync (Base.AssetPriorityLevel.Hight,Setting.AssetName, (Base.LoadObjectResult lor) => {
-				// The character comes back as AsyncState, the this passed last. On failure only an
-				// error is logged, so the request never reaches done and the callback never fires.
+				// The character comes back as AsyncState, the this passed last. On failure the
+				// request is done and the callback reports the load's error code.
 				Character character = lor.AsyncState as Character;
 				if (character != null && lor.Obj != null) {
 					GameObject obj = UnityEngine.GameObject.Instantiate(lor.Obj) as GameObject;
@@ -326,6 +328,9 @@ public class Character : Unit
 					character.OnCreate (ThisTransform);
 				} else{
 					Debug.LogError ("[Character.Start] LoadResourcesAsync failed!");
+					_request.IsDone = true;
+					_result.ResponseCode = lor.ResponseCode;
+					_initCallback?.Invoke(_result);
 				}
 			}, this);
 		}

@@ -16,7 +16,7 @@ public class CreateSceneTask : Task
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return SceneName.GetHashCode();
     }
 
 

@@ -20,7 +20,7 @@ class PreloadCarTask : Task
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return CarDataName.GetHashCode();
     }
 
     public override void Start()

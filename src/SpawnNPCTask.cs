@@ -51,5 +51,6 @@ class SpawnNPCTask : Task
 
         Request.Progress = 1;
         Request.IsDone = true;
+        CreatedEvent?.Invoke(characterid);
     }
 }

@@ -48,6 +48,6 @@ public class TestIAP : IAP
 
     public override void Update()
     {
-        base.OnUnregister();
+        base.Update();
     }
 }

@@ -79,7 +79,12 @@ public class VisibleObject : MonoBehaviour
         }
         Core.AssetMgr.LoadBundleAsync(AssetPriorityLevel.Normal, DataName, (lor) => 
         {
-            if (lor.Obj != null)
+            if (_transform.childCount > 0)
+            {
+                // A load that an earlier call started has placed the piece already.
+                Create(onCompleted);
+            }
+            else if (lor.Obj != null)
             {
                 GameObject obj = Instantiate(lor.Obj) as GameObject;
                 // Removes the (Clone) suffix that Instantiate adds, so the child's name matches

@@ -16,10 +16,12 @@ public static class GameRun
         return path;
     }
 
-    // A fresh start; the same folder a second time is the player's next start.
-    public static Startup Start(string saveFolder = null, bool lua = false, SystemLanguage language = SystemLanguage.English)
+    // A fresh start on a portrait screen; the same folder a second time is the player's next start.
+    public static Startup Start(string saveFolder = null, bool lua = false, SystemLanguage language = SystemLanguage.English, int screenWidth = 1080, int screenHeight = 1920)
     {
         Engine.Reset();
+        Screen.width = screenWidth;
+        Screen.height = screenHeight;
         Game.App = new App();
         Game.UIPanelMgr = new UIPanelManager();
         Application.persistentDataPath = saveFolder ?? NewSaveFolder();

@@ -59,7 +59,7 @@ public class MenuTests
     public void OptionsOpenOnAudioSaveEachChangeRelabelAndGoBack()
     {
         string folder = GameRun.NewSaveFolder();
-        GameRun.Start(folder);
+        GameRun.Start(folder, screenWidth: 1536, screenHeight: 2048);
         GameRun.Tap(Bottom + "/Menu/BT_Options");
         Assert.True(Shown(Options + "/Panels/AudioPanel"));
         Assert.False(Shown(Options + "/Panels/ControlPanel"));
@@ -71,7 +71,10 @@ public class MenuTests
         GameRun.Tap(Options + "/Menu/Button-Graphics");
         Set(Options + "/Panels/GraphicsPanel/Scroll View/Viewport/Content/Auto/Toggle", false);
         Set(Options + "/Panels/GraphicsPanel/Scroll View/Viewport/Content/TG_Item0", true);
+        // the 3:4 tablet keeps its shape: Low is 768 x 1024
+        Assert.Equal((768, 1024), (Screen.width, Screen.height));
         Set(Options + "/Panels/GraphicsPanel/Scroll View/Viewport/Content/TG_Item1", true);
+        Assert.Equal((1024, 1280), (Screen.width, Screen.height));
         GameRun.Tap(Options + "/Menu/Button-Language");
         Set(Options + "/Panels/LanguagePanel/Scroll View/Viewport/Content/TG_Item2", true);
 

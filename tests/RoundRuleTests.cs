@@ -173,6 +173,13 @@ public class RoundRuleTests
         Assert.InRange(capped, 1201, 1200 + 99);
         run(5f);
         Assert.Equal(capped, traffic());
+
+        // a spawn task tells its subscriber the new car
+        var spawn = new SpawnNPCTask { Setting = CarCfg.GetNPCSetting("NPC"), Position = new Vector3(7, 0, 7) };
+        int created = 0;
+        spawn.CreatedEvent = uid => created = uid;
+        spawn.Start();
+        Assert.Equal(new Vector3(7, 0, 7), CharacterManager.Instance.GetCharacter(created).ThisTransform.position);
     }
 
     [Fact]
