@@ -64,7 +64,8 @@ public class AudioList : MonoBehaviour {
     {
         for (int i = 0; i < Audios.Count; i++)
         {
-            Audios[i].Source.mute = mute;
+            if (Audios[i] != null)
+                Audios[i].Source.mute = mute;
         }
 
         for (int i = 0; i < AudioSources.Count; i++)
@@ -77,11 +78,15 @@ public class AudioList : MonoBehaviour {
     {
         for (int i = 0; i < Audios.Count; i++)
         {
-            Audios[i].Source.volume = volume * Audios[i].Volume;
+            if (Audios[i] != null)
+                Audios[i].Source.volume = volume * Audios[i].Volume;
         }
 
         for (int i = 0; i < AudioSources.Count; i++)
         {
+            // a source not yet seen keeps the volume it has as its own
+            if (i >= _audioSourcesVolume.Count)
+                _audioSourcesVolume.Add(AudioSources[i].volume);
             AudioSources[i].volume = volume * _audioSourcesVolume[i];
         }
     }

@@ -90,14 +90,14 @@ public class ColorPallet : MonoBehaviour, IPointerDownHandler, IDragHandler {
     {
         Color[,] pixelColors = new Color[_texPalletWidth, _texPalletHeight];
 
-        Color stepColor = (hueColor - Color.white) / (_texPalletHeight - 1);
+        Color stepColor = (hueColor - Color.white) / (_texPalletWidth - 1);
 
-        for (int verticlaI = 0; verticlaI < _texPalletHeight; verticlaI++)
+        for (int verticlaI = 0; verticlaI < _texPalletWidth; verticlaI++)
         {
             pixelColors[verticlaI, _texPalletHeight - 1] = Color.white + stepColor * verticlaI;
         }
 
-        for (int acrossI = 0; acrossI < _texPalletHeight; acrossI++)
+        for (int acrossI = 0; acrossI < _texPalletWidth; acrossI++)
         {
             stepColor = (pixelColors[acrossI, _texPalletHeight - 1] - Color.black) / (_texPalletHeight - 1);
 
@@ -109,9 +109,9 @@ public class ColorPallet : MonoBehaviour, IPointerDownHandler, IDragHandler {
 
         List<Color> list = new List<Color>();
 
-        for (int verticlaI = 0; verticlaI < _texPalletWidth; verticlaI++)
+        for (int verticlaI = 0; verticlaI < _texPalletHeight; verticlaI++)
         {
-            for (int acrossI = 0; acrossI < _texPalletHeight; acrossI++)
+            for (int acrossI = 0; acrossI < _texPalletWidth; acrossI++)
             {
                 list.Add(pixelColors[acrossI, verticlaI]);
             }

@@ -27,17 +27,18 @@ public class ColorPanel : MonoBehaviour, IPointerDownHandler, IDragHandler {
 
         Color[] clrArray = CalcHueArrayColor(_texPanelWidth);
 
-        List<Color> list = new List<Color>();
+        // The texture's pixels run row by row: column i holds the shades of hue i from bottom to top.
+        Color[] pixels = new Color[_texPanelWidth * _texPanelHeight];
         for (int i = 0; i < _texPanelWidth; i++)
         {
-            Color[] clrItemArray = CalcPalletArrayColor(clrArray[i], _texPanelHeight);
+            Color[] clrItemArray = CalcPalletArrayColor(clrArray[i], (_texPanelHeight + 1) / 2);
 
             for (int j = 0; j < _texPanelHeight; j++)
             {
-                list.Add(clrItemArray[j]);
+                pixels[j * _texPanelWidth + i] = clrItemArray[j];
             }
         }
-        _texColor.SetPixels(list.ToArray());
+        _texColor.SetPixels(pixels);
         _texColor.Apply();
 
         RawImage sqrColor = transform.GetComponent<RawImage>();
@@ -158,7 +159,8 @@ public class ColorPanel : MonoBehaviour, IPointerDownHandler, IDragHandler {
         {
             list.Add(pixelColors[verticlaI, height - 1]);
         }
-        for (int acrossI = 0; acrossI < height; acrossI++)
+        // white to the hue along the top, then the hue down to black
+        for (int acrossI = height - 1; acrossI >= 0; acrossI--)
         {
             list.Add(pixelColors[width - 1, acrossI]);
         }

@@ -194,7 +194,7 @@ public class PlayState : State
 
     private void RefreshProgress(float progress)
     {
-        progressData.ProgressValue = progress * 100f;
+        progressData.ProgressValue = progress;
         progressData.Notify();
     }
 

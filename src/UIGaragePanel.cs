@@ -352,7 +352,7 @@ public class UIGaragePanel : UIPanel
       if (carArchive.TopSpeedIndex < attrTopSpeeds.Count - 1) {
         _objAttrTopSpeedBtUpgrade.SetActive(true);
         float upgradeAddFillAmount = attrTopSpeeds[carArchive.TopSpeedIndex + 1] - attrTopSpeeds[carArchive.TopSpeedIndex]; 
-        _txAttrTopSpeedUpgradeAddValue.text = "" + upgradeAddFillAmount;
+        _txAttrTopSpeedUpgradeAddValue.text = "" + Mathf.Round(upgradeAddFillAmount * 3.6f);
         _cwAttrTopSpeedUpgrade.Refresh(attrTopSpeedArchivePriceTypes[carArchive.TopSpeedIndex], attrTopSpeedArchivePriceCounts[carArchive.TopSpeedIndex]);
       } else {
         _objAttrTopSpeedBtUpgrade.SetActive(false);

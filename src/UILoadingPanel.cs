@@ -37,7 +37,7 @@ public class UILoadingPanel : UIPanel
         if (dataID == ProgressData.ID)
         {
             _imProgress.fillAmount = progressData.ProgressValue;
-            _txProgress.text = progressData.ProgressValue.ToString("f0");
+            _txProgress.text = (progressData.ProgressValue * 100).ToString("f0");
         }
     }
 

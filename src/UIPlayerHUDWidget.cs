@@ -250,8 +250,9 @@ public class UIPlayerHUDWidget : MonoBehaviour
     private float direction_new;
     private Vector3 tempV3 = Vector3.zero;
     private Vector3 result = Vector3.zero;
-    float halfWidth = Screen.width * 0.4f;
-    float halfHeight = Screen.height * 0.35f;
+    // in the canvas's units, as the in-view position, and of the canvas as it is now
+    float halfWidth { get { return Game.App.TfCanvas.sizeDelta.x * 0.4f; } }
+    float halfHeight { get { return Game.App.TfCanvas.sizeDelta.y * 0.35f; } }
 
     ImgShowType show_type=ImgShowType.Rectangle; 
 }

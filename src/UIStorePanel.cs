@@ -341,9 +341,6 @@ public class UIStorePanel : UIPanel
             PurchaseDlg.ObjContent.SetActive(false);
         }
         #endregion
-
-        var btStoreBack = PanelObj.Find("StorePanel/Top/Title/BT_Back").GetComponent<Button>();
-        btStoreBack.onClick.AddListener(UIStorePanel_OnBtBack);
     }
 
     protected override void OnShow()

@@ -32,6 +32,23 @@ public static class GameRun
         return startup;
     }
 
+    // What the game writes to its log while it runs.
+    public static string Output(Action run)
+    {
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            run();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
     public static Transform Find(string path)
     {
         return Game.UIPanelMgr.PanelRoot.Find(path);

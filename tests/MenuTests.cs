@@ -140,6 +140,11 @@ public class MenuTests
         Set(Garage + "/CarInfo/Menu/TG_Tuning", true);
         Assert.True(Shown(Garage + "/CarInfo/Attribute/Upgrade/Count/Button"));
         Assert.False(Shown(Garage + "/CarInfo/PaintColor"));
+        // another car opens on its tuning page too
+        Set(Garage + "/CarInfo/Menu/TG_PaintColor", true);
+        GameRun.Tap(Garage + "/BT_Right");
+        Assert.True(Shown(Garage + "/CarInfo/Attribute") && !Shown(Garage + "/CarInfo/PaintColor"));
+        GameRun.Tap(Garage + "/BT_Left");
         GameRun.Tap("UIGaragePanel/Top/Title/BT_Back");
         Assert.True(Shown(Bottom));
         Assert.Equal(2, Player.Archive.CurrentCarAssetID);

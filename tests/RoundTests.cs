@@ -113,9 +113,9 @@ public class RoundTests
             seen.Add(progress.ProgressValue);
         }
         // When the other players all drive the user's car, its one asset loads the cars in two frames.
-        Assert.True(seen.Count > 1 && seen[0] < 50);
+        Assert.True(seen.Count > 1 && seen[0] < 0.5f);
         Assert.Equal(seen.OrderBy(v => v), seen);
-        Assert.Equal(100f, progress.ProgressValue);
+        Assert.Equal(1f, progress.ProgressValue);
 
         PlayState ps = Round.State;
         Assert.Equal(4, ps.OtherPlayers.Count);
@@ -201,6 +201,15 @@ public class RoundTests
             Assert.Equal(player.Nickname, tag.Find("TxInViewName").GetComponent<Text>().text);
             Assert.Equal(player.Character.Force.ToString(), tag.Find("TxInViewCount").GetComponent<Text>().text);
         }
+
+        // a player far off the screen gets an arrow at the canvas's edge
+        GameRule.Player away = players.First(p => !p.BeKilled && p.Character != ps.CpUser);
+        Round.Place(away.Character, ps.CpUser.ThisTransform.position + new Vector3(0, 0, -500));
+        Engine.Frame();
+        Transform arrow = tags.Single(t => t.name == "PlayerHUDPrefab_" + away.Character.UID);
+        Vector2 canvas = Game.App.TfCanvas.sizeDelta;
+        Assert.True(arrow.GetComponent<UIPlayerHUDWidget>().GoOutView.activeSelf);
+        Assert.True(Mathf.Abs(arrow.localPosition.x) <= 0.4f * canvas.x && Mathf.Abs(arrow.localPosition.y) <= 0.35f * canvas.y, arrow.localPosition.ToString());
     }
 
     [Fact]
@@ -245,18 +254,7 @@ public class RoundTests
         Assert.Equal(paid + " <sprite=0>", Round.Reward(rank));
         Assert.False(MenuTests.Shown(Round.Dlg + "Frame/BT_DoubleReward") || MenuTests.Shown(Round.Dlg + "BT_ExtraReward"));
 
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            GameRun.Tap(Round.Dlg + "BT_Back");
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains("[AdMobADS] interstitial", output.ToString());
+        Assert.Contains("[AdMobADS] interstitial", GameRun.Output(() => GameRun.Tap(Round.Dlg + "BT_Back")));
         Assert.Equal(copper + paid, playerData.Archive.CurrencyCopper);
         Assert.Equal(ps.gameRule.FinalScore, App.LoadArchive<PlayerArchive>(playerData.SaveKey).TopScore);
         Assert.Equal(ps.gameRule.FinalScore.ToString(), GameRun.Text("UIMainMenuPanel/Top/TopScore/Text-Value"));

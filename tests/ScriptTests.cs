@@ -1,6 +1,7 @@
 // The scripts that the engine calls, on objects set up as a scene would set them: fields are given while the
 // object is inactive, as the inspector gives them before Awake, then the object is switched on.
 using System;
+using Base;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -141,6 +142,37 @@ public class ScriptTests
 
         go.SetActive(false);
         Assert.False(CrossPlatformInputManager.AxisExists("Mouse X") || CrossPlatformInputManager.AxisExists("Mouse Y"));
+
+        // unregistered, a drag has no axes to fill and goes by
+        go.GetComponent<InputTouchDrag>().AutoRegister = false;
+        go.SetActive(true);
+        Input.SetTouches(new Touch { position = new Vector2(100, 100), phase = TouchPhase.Began });
+        Assert.DoesNotContain("Exception", GameRun.Output(Engine.Frame));
+    }
+
+    [Fact]
+    public void InputUISliderStartsAndComesBackAtItsDefaultWithinItsRange()
+    {
+        Engine.Reset();
+        GameObject go = Engine.Placeholder("Throttle");
+        go.SetActive(false);
+        InputUISlider input = go.GetComponent<InputUISlider>();
+        input.RegisterOnEnable = input.AutoDefault = true;
+        input.DefaultValue = 0.5f;
+        input.Min = 0f;
+        input.Max = 2f;
+        go.SetActive(true);
+        Slider slider = go.GetComponentInChildren<Slider>();
+        Engine.Frame();
+        Assert.Equal(0.25f, slider.value);
+        Assert.Equal(0.5f, CrossPlatformInputManager.GetAxis("Slider"));
+
+        slider.value = 1f;
+        Engine.Frame();
+        Assert.Equal(2f, CrossPlatformInputManager.GetAxis("Slider"));
+        slider.GetComponent<ObjectEventListener>().OnPointerUp(new PointerEventData(EventSystem.current));
+        Engine.Frame();
+        Assert.Equal(0.5f, CrossPlatformInputManager.GetAxis("Slider"));
     }
 
     static T Graphic<T>(string name, Transform parent) where T : Component
@@ -162,7 +194,7 @@ public class ScriptTests
     {
         Engine.Reset();
         GameObject go = Inactive("PaintColorPicker");
-        GameObject hue = Square("Hue", go.transform, 10, 31, "Slider"), pallet = Square("Pallet", go.transform, 11, 11, "circle");
+        GameObject hue = Square("Hue", go.transform, 10, 31, "Slider"), pallet = Square("Pallet", go.transform, 21, 11, "circle");
         Slider slider = hue.transform.Find("Slider").gameObject.AddComponent<Slider>();
         UIColorPickerWidget picker = go.AddComponent<UIColorPickerWidget>();
         picker.ClrHue = hue.AddComponent<ColorHue>();
@@ -178,16 +210,31 @@ public class ScriptTests
         Assert.Equal(Color.black, picked);
 
         // the pallet runs from white (left) to the hue (right) along its top, and to black at its bottom
-        picker.ClrPallet.OnPointerDown(new PointerEventData(EventSystem.current) { position = new Vector2(10, 10) });
+        picker.ClrPallet.OnPointerDown(new PointerEventData(EventSystem.current) { position = new Vector2(20, 10) });
         Assert.Equal(Color.red, picked);
         Assert.Equal(new[] { "255", "0", "0" }, new[] { picker.InfoR.text, picker.InfoG.text, picker.InfoB.text });
-        picker.ClrPallet.OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(5, 40) });
+        picker.ClrPallet.OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(10, 40) });
         Assert.Equal(new Color(1, 0.5f, 0.5f), picked);
         Assert.Equal(picked, picker.InfoResult.color);
 
         // the hue runs red, green, blue, red up the slider
         slider.value = 0.5f;
         Assert.Equal(new Color(0.5f, 0.75f, 0.75f), picked);
+
+        // the one-panel picker: the hue runs along it, each column from white at the bottom through the hue to black
+        GameObject one = Inactive("PaintColorPicker1");
+        UIColorPicker1Widget picker1 = one.AddComponent<UIColorPicker1Widget>();
+        picker1.ClrPanel = Square("Panel", one.transform, 31, 10, "circle").AddComponent<ColorPanel>();
+        picker1.InfoResult = Graphic<Image>("Result", one.transform);
+        picker1.InfoR = picker1.InfoG = picker1.InfoB = Graphic<Text>("RGB", one.transform);
+        picker1.ColorChangedEvent += c => picked = c;
+        one.SetActive(true);
+        Engine.Frame();
+        foreach ((Vector2 at, Color colour) in new[] { (new Vector2(0, 0), Color.white), (new Vector2(10, 4), Color.green), (new Vector2(10, 9), Color.black), (new Vector2(20, 7), new Color(0, 0, 0.5f)) })
+        {
+            picker1.ClrPanel.OnPointerDown(new PointerEventData(EventSystem.current) { position = at });
+            Assert.Equal(colour, picked);
+        }
     }
 
     [Fact]

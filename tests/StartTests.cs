@@ -49,19 +49,15 @@ public class StartTests
         string lua = Path.Combine(Base.Utility.AppDataScriptUrl, "Lua", "Main.lua");
         Directory.CreateDirectory(Path.GetDirectoryName(lua));
         File.WriteAllText(lua, "function Main() print('main ' .. (6 * 7)) end");
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
         try
         {
-            Startup startup = GameRun.Start(lua: true);
-            Assert.Contains("main 42", output.ToString());
+            Startup startup = null;
+            Assert.Contains("main 42", GameRun.Output(() => startup = GameRun.Start(lua: true)));
             Main main;
             Assert.False(startup.TryGetComponent(out main));
         }
         finally
         {
-            Console.SetOut(console);
             File.Delete(lua);
         }
     }

@@ -145,8 +145,9 @@ namespace UnityStandardAssets.CrossPlatformInput
 
         private void UpdateVirtualAxes(Vector2 value)
         {
-            _horizontalVirtualAxis.Update(value.x);
-            _verticalVirtualAxis.Update(value.y);
+            // The axes are there only while registered.
+            _horizontalVirtualAxis?.Update(value.x);
+            _verticalVirtualAxis?.Update(value.y);
         }
 
         private void On_InputController_DragStart(Vector3 clickPosition, bool isLongTap)

@@ -62,7 +62,7 @@ namespace UnityStandardAssets.CrossPlatformInput
         public void Reset()
         {
             _axisValue = AutoDefault ? DefaultValue : 0;
-            Sd.value = Mathf.Lerp(0, 1, Mathf.InverseLerp(-1, 1, _axisValue));
+            Sd.value = Mathf.Lerp(0, 1, Mathf.InverseLerp(Min, Max, _axisValue));
             
             UpdateVirtualAxes(_axisValue);
         }
@@ -130,7 +130,7 @@ namespace UnityStandardAssets.CrossPlatformInput
 
         private void OnSdValueChanged(float value)
         {
-            _axisValue = Mathf.Lerp(-1, 1, Mathf.InverseLerp(0, 1, value));
+            _axisValue = Mathf.Lerp(Min, Max, Mathf.InverseLerp(0, 1, value));
         }
         #endregion
     }
