@@ -485,11 +485,11 @@ public class App : StateMachine
 		}
 		if (Screen.orientation == ScreenOrientation.Portrait || Screen.orientation == ScreenOrientation.PortraitUpsideDown)
 		{
-			LocalData.Resolution.QualityDefault.Radio = (float)Screen.height / Screen.width;
+			LocalData.Resolution.QualityDefault.Ratio = (float)Screen.height / Screen.width;
 		}
 		else
 		{
-			LocalData.Resolution.QualityDefault.Radio = (float)Screen.width / Screen.height;
+			LocalData.Resolution.QualityDefault.Ratio = (float)Screen.width / Screen.height;
 		}
 
 		// Saved language, graphics and audio settings are applied only after both archives exist.

@@ -32,7 +32,7 @@ public class LocalData : Data
         }
         public static class QualityDefault
         {
-            public static float Radio = 1.778f;
+            public static float Ratio = 1.778f;
             public static int Width = 1920;
             public static int Height = 1080;
         }
@@ -120,7 +120,7 @@ public class LocalData : Data
         int width = 0;
         int height = 0;
 
-        if (Mathf.Abs(Resolution.QualityDefault.Radio - 1.333f) < 0.1f)
+        if (Mathf.Abs(Resolution.QualityDefault.Ratio - 1.333f) < 0.1f)
         {
             if (quality == 0)
             {
