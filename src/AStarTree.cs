@@ -90,9 +90,9 @@ public class AStarTree<T>
         return levelOrder;
     }
 
-    public AStarTreeNode<T> Seach(float x, float y)
+    public AStarTreeNode<T> Search(float x, float y)
     {
-        return seachNode(Root, x, y);
+        return searchNode(Root, x, y);
     }
 
     private void createNodeList(float x, float y, float halfWidth, int stopDepth)
@@ -269,7 +269,7 @@ public class AStarTree<T>
         }
     }
 
-    private AStarTreeNode<T> seachNode(AStarTreeNode<T> current, float x, float y)
+    private AStarTreeNode<T> searchNode(AStarTreeNode<T> current, float x, float y)
     {
         if (current != null)
         {
@@ -285,41 +285,41 @@ public class AStarTree<T>
                 }
                 else if (y < minY)
                 {
-                    return seachNode(current.S, x, y);
+                    return searchNode(current.S, x, y);
                 }
                 else
                 {
-                    return seachNode(current.N, x, y);
+                    return searchNode(current.N, x, y);
                 }
             }
             else if (x < minX)
             {
                 if (y >= minY && y < maxY)
                 {
-                    return seachNode(current.W, x, y);
+                    return searchNode(current.W, x, y);
                 }
                 else if (y < minY)
                 {
-                    return seachNode(current.WS, x, y);
+                    return searchNode(current.WS, x, y);
                 }
                 else
                 {
-                    return seachNode(current.WN, x, y);
+                    return searchNode(current.WN, x, y);
                 }
             }
             else
             {
                 if (y >= minY && y < maxY)
                 {
-                    return seachNode(current.E, x, y);
+                    return searchNode(current.E, x, y);
                 }
                 else if (y < minY)
                 {
-                    return seachNode(current.ES, x, y);
+                    return searchNode(current.ES, x, y);
                 }
                 else
                 {
-                    return seachNode(current.EN, x, y);
+                    return searchNode(current.EN, x, y);
                 }
             }
         }

@@ -67,7 +67,7 @@ public class GridGraph: MonoBehaviour
         }
     }
 
-    public NodeData Seach(float x, float y)
+    public NodeData Search(float x, float y)
     {
         int wv = BinarySearch(x);
         int hv = BinarySearch(y);       

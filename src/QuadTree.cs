@@ -36,9 +36,9 @@ public class QuadTree<T>
         Root = createNode(Root, x, y, halfWidth, stopDepth);
     }
 
-    public QuadTreeNode<T> Seach(float x, float y)
+    public QuadTreeNode<T> Search(float x, float y)
     {
-        return seachNode(Root, x, y);
+        return searchNode(Root, x, y);
     }
 
     public void EnumTree()
@@ -73,7 +73,7 @@ public class QuadTree<T>
         return current;
     }
 
-    private QuadTreeNode<T> seachNode(QuadTreeNode<T> current, float x, float y)
+    private QuadTreeNode<T> searchNode(QuadTreeNode<T> current, float x, float y)
     {
         if (current != null)
         {
@@ -89,11 +89,11 @@ public class QuadTree<T>
                 }
                 else if (current.Y > y)
                 {
-                    return seachNode(current.WS, x, y);
+                    return searchNode(current.WS, x, y);
                 }
                 else
                 {
-                    return seachNode(current.WN, x, y);
+                    return searchNode(current.WN, x, y);
                 }
             }
             else
@@ -104,11 +104,11 @@ public class QuadTree<T>
                 }
                 else if (current.Y > y)
                 {
-                    return seachNode(current.ES, x, y);
+                    return searchNode(current.ES, x, y);
                 }
                 else
                 {
-                    return seachNode(current.EN, x, y);
+                    return searchNode(current.EN, x, y);
                 }
             }
         }

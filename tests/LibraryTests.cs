@@ -15,19 +15,19 @@ public class LibraryTests
         tree.EnumTree();
         Assert.Equal(1 + 4 + 16 + 64, nodes);
 
-        Assert.Same(tree.Root, tree.Seach(0, 0));
-        QuadTreeNode<int> inner = tree.Seach(-2, 6), leaf = tree.Seach(3, -5);
+        Assert.Same(tree.Root, tree.Search(0, 0));
+        QuadTreeNode<int> inner = tree.Search(-2, 6), leaf = tree.Search(3, -5);
         Assert.Equal((-2f, 6f, 2f), (inner.X, inner.Y, inner.halfWidth));
         Assert.Equal((3f, -5f, 1f), (leaf.X, leaf.Y, leaf.halfWidth));
-        Assert.Null(tree.Seach(1, 0));
-        Assert.Null(tree.Seach(9, 9));
+        Assert.Null(tree.Search(1, 0));
+        Assert.Null(tree.Search(9, 9));
 
         // in a tree one unit wide the children sit half a unit off the centre
         var small = new QuadTree<int>();
         small.CreateTree(0, 0, 1, 2);
-        QuadTreeNode<int> quarter = small.Seach(0.5f, -0.5f);
+        QuadTreeNode<int> quarter = small.Search(0.5f, -0.5f);
         Assert.Equal((0.5f, -0.5f, 0.5f), (quarter.X, quarter.Y, quarter.halfWidth));
-        Assert.Equal(0.25f, small.Seach(-0.75f, 0.75f).halfWidth);
+        Assert.Equal(0.25f, small.Search(-0.75f, 0.75f).halfWidth);
     }
 
     [Fact]
@@ -41,11 +41,11 @@ public class LibraryTests
         {
             for (float y = -6.5f; y < 7f; y += 1f)
             {
-                AStarTreeNode<int> node = full.Seach(x, y);
+                AStarTreeNode<int> node = full.Search(x, y);
                 Assert.True(node.Xv - 1 <= x && x < node.Xv + 1 && node.Yv - 1 <= y && y < node.Yv + 1);
             }
         }
-        Assert.Null(full.Seach(7.5f, 0f));
+        Assert.Null(full.Search(7.5f, 0f));
 
         // diminished, each cell of the 7 x 7 grid is one node
         var tree = new AStarTree<int>();
@@ -53,10 +53,10 @@ public class LibraryTests
         List<AStarTreeNode<int>> nodes = tree.LevelOrderTraverse();
         Assert.Equal(49, tree.NodeCount);
         Assert.Equal(49, nodes.Select(n => (n.Xv, n.Yv)).Distinct().Count());
-        AStarTreeNode<int> found = tree.Seach(5.5f, 0.5f);
+        AStarTreeNode<int> found = tree.Search(5.5f, 0.5f);
         Assert.Equal((6f, 0f), (found.Xv, found.Yv));
         // the cell between the centre and the north-east child was built by the east child's branch
-        found = tree.Seach(2.5f, 2.5f);
+        found = tree.Search(2.5f, 2.5f);
         Assert.Equal((2f, 2f), (found.Xv, found.Yv));
     }
 

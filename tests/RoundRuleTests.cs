@@ -210,7 +210,7 @@ public class RoundRuleTests
     }
 
     [Fact]
-    public void GridGetAndSeachAnswerTheNearestNodeAndNullOffTheGrid()
+    public void GridGetAndSearchAnswerTheNearestNodeAndNullOffTheGrid()
     {
         GridGraph grid = new GameObject("Grid").AddComponent<GridGraph>();
         grid.Init();
@@ -218,12 +218,12 @@ public class RoundRuleTests
         {
             NodeData node = grid.Get(x, y);
             Assert.Equal((nx, ny), (node.X, node.Y));
-            Assert.Same(node, grid.Seach(x, y));
+            Assert.Same(node, grid.Search(x, y));
             Assert.True(node.Available);
         }
         Assert.Null(grid.Get(101f, 0f));
-        Assert.Null(grid.Seach(0f, 101f));
+        Assert.Null(grid.Search(0f, 101f));
         Assert.Null(grid.Get(-102f, 0f));
-        Assert.Null(grid.Seach(-101f, 0f));
+        Assert.Null(grid.Search(-101f, 0f));
     }
 }
