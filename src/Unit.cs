@@ -172,9 +172,9 @@ public class Unit
         }
     }
 
-    private void OnHitOther(int UID)
+    private void OnHitOther(int otherUID)
     {
-        Character hitC = CharacterManager.Instance.GetCharacter(UID);
+        Character hitC = CharacterManager.Instance.GetCharacter(otherUID);
         if (hitC != null)
         {
             if ((hitC.Leader != null && hitC.Leader.UID == _thisCharacter.UID) || (_thisCharacter.Leader != null && _thisCharacter.Leader.UID == hitC.UID) || hitC.Leader != null && _thisCharacter.Leader != null && hitC.Leader.UID == _thisCharacter.Leader.UID)
@@ -191,7 +191,7 @@ public class Unit
                         if (hitC.KilledEvent != null)
                             hitC.KilledEvent(_thisCharacter, hitC);
                         // 加入/创建队伍
-                        OnGrouptach(_thisCharacter, hitC);
+                        OnGroupAttach(_thisCharacter, hitC);
                         // 获取领头
                         Unit leader = _thisCharacter.Leader == null ? _thisCharacter : _thisCharacter.Leader;
                         NPCManager.Instance.AppendCharacter((Character) leader);
@@ -204,14 +204,14 @@ public class Unit
                         // 触发杀死函数
                         if (hitC.KilledEvent != null)
                             hitC.KilledEvent(_thisCharacter, hitC);
-                        OnGrouptach(_thisCharacter, hitC);
+                        OnGroupAttach(_thisCharacter, hitC);
                         Unit leader = _thisCharacter.Leader == null ? _thisCharacter : _thisCharacter.Leader;
                         NPCManager.Instance.AppendCharacter((Character) leader);//npc重生
                     }
                 }
                 else
                 {
-                    OnGrouptach(_thisCharacter, hitC);
+                    OnGroupAttach(_thisCharacter, hitC);
                 }
             }
             else if (_thisCharacter.Force < hitC.Force)
@@ -223,7 +223,7 @@ public class Unit
                         // 触发杀死函数
                         if (_thisCharacter.KilledEvent != null)
                             _thisCharacter.KilledEvent(hitC, _thisCharacter);
-                        OnGrouptach(hitC, _thisCharacter);
+                        OnGroupAttach(hitC, _thisCharacter);
                         Unit leader = hitC.Leader == null ? hitC : hitC.Leader;
                         NPCManager.Instance.AppendCharacter((Character) leader);//玩家重生
                     }
@@ -235,20 +235,20 @@ public class Unit
                         // 触发杀死函数
                         if (_thisCharacter.KilledEvent != null)
                             _thisCharacter.KilledEvent(hitC, _thisCharacter);
-                        OnGrouptach(hitC, _thisCharacter);
+                        OnGroupAttach(hitC, _thisCharacter);
                         Unit leader = hitC.Leader == null ? hitC : hitC.Leader;
                         NPCManager.Instance.AppendCharacter((Character) leader);//npc重生
                     }
                 }
                 else
                 {
-                    OnGrouptach(hitC, _thisCharacter);
+                    OnGroupAttach(hitC, _thisCharacter);
                 }
             }
         }
     }
 
-    private void OnGrouptach(Unit unitL, Unit unitS)
+    private void OnGroupAttach(Unit unitL, Unit unitS)
     {
         if (unitS.Leader != null)
         {
