@@ -26,9 +26,9 @@ public static class LocalizationCfg
         string content = string.Empty;
         for (int i = 0; i < _content.Count; i++)
         {
-            int curRowCarID;
-            int.TryParse(_content[i][(int)Key.ID], out curRowCarID);
-            if (id == curRowCarID)
+            int curRowID;
+            int.TryParse(_content[i][(int)Key.ID], out curRowID);
+            if (id == curRowID)
             {
                 content = _content[i][(int)CurrentLanguage];
                 break;

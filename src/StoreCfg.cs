@@ -46,9 +46,9 @@ public static class StoreCfg
         int index = -1;
         for (int i = 2; i < _content.Count; i++)
         {
-            int curRowCarID;
-            int.TryParse(_content[i][(int)CarCfg.Key.AssetID], out curRowCarID);
-            if (id == curRowCarID)
+            int curRowID;
+            int.TryParse(_content[i][(int)Key.StoreID], out curRowID);
+            if (id == curRowID)
             {
                 index = i;
                 break;
@@ -101,8 +101,8 @@ public static class StoreCfg
         int cfg = -1;
         for (int i = 2; i < _content.Count; i++)
         {
-            string curRowCarID = _content[i][(int)Key.SKU_ID];
-            if (skuID == curRowCarID)
+            string curRowSkuID = _content[i][(int)Key.SKU_ID];
+            if (skuID == curRowSkuID)
             {
                 int.TryParse(_content[i][(int)Key.StoreID], out cfg);
                 break;

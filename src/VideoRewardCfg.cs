@@ -31,15 +31,15 @@ public static class VideoRewardCfg
         return ids;
     }
 
-    public static IDictionary<int, object> GetCfg(int assetID)
+    public static IDictionary<int, object> GetCfg(int id)
     {
         IDictionary<int, object> cfg = new Dictionary<int, object>();
         int index = -1;
         for (int i = 2; i < _content.Count; i++)
         {
-            int curRowCarID;
-            int.TryParse(_content[i][(int)Key.ID], out curRowCarID);
-            if (assetID == curRowCarID)
+            int curRowID;
+            int.TryParse(_content[i][(int)Key.ID], out curRowID);
+            if (id == curRowID)
             {
                 index = i;
                 break;
@@ -48,9 +48,9 @@ public static class VideoRewardCfg
     
         if (index >= 0)
         {
-            cfg[0] = int.Parse(_content[index][0]);
-            cfg[1] = int.Parse(_content[index][1]);
-            cfg[2] = int.Parse(_content[index][2]);
+            cfg[(int)Key.ID] = int.Parse(_content[index][(int)Key.ID]);
+            cfg[(int)Key.RewardType] = int.Parse(_content[index][(int)Key.RewardType]);
+            cfg[(int)Key.RewardCount] = int.Parse(_content[index][(int)Key.RewardCount]);
         }
     
 
