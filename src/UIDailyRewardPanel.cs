@@ -172,7 +172,7 @@ public class UIDailyRewardPanel : UIPanel
             
             var widget = new UICurrencyWidget();
             widget.Init(obj.transform.Find("Content/Currencies/Currency"));
-            widget.Refresh((int)cfg[1], (int)cfg[2]);
+            widget.Refresh((int)cfg[(int)DailyRewardCfg.Key.RewardType], (int)cfg[(int)DailyRewardCfg.Key.RewardCount]);
 
 
             var btGet = obj.transform.Find("Result/Button-Get");
@@ -231,7 +231,7 @@ public class UIDailyRewardPanel : UIPanel
             var cfg = DailyRewardCfg.GetCfg(idList[i]);
 
             var title = LocalizationCfg.GetContent(9001);
-            _txItemTitleList[i].text = string.Format(title, cfg[0]);
+            _txItemTitleList[i].text = string.Format(title, cfg[(int)DailyRewardCfg.Key.ID]);
         }
 
         for (int i = 0; i < _objItemBtGetList.Count; ++i)
@@ -368,7 +368,7 @@ public class UIDailyRewardPanel : UIPanel
 
         var idList = DailyRewardCfg.GetIDs();
         var cfg = DailyRewardCfg.GetCfg(idList[id]);
-        playerData.ChangeCurrency((int)cfg[1], (int)cfg[2]);
+        playerData.ChangeCurrency((int)cfg[(int)DailyRewardCfg.Key.RewardType], (int)cfg[(int)DailyRewardCfg.Key.RewardCount]);
 
         Game.UIPanelMgr.HidePanel(UIDailyRewardPanel.ID);
     }
@@ -406,12 +406,12 @@ public class UIDailyRewardPanel : UIPanel
         var idList = DailyRewardCfg.GetIDs();
         var cfg = DailyRewardCfg.GetCfg(idList[_onBtDoubleIndex]);
 
-        var count = (int)cfg[2];
+        var count = (int)cfg[(int)DailyRewardCfg.Key.RewardCount];
         if(result == 0)
         {
             count *= 2;
         }
-        playerData.ChangeCurrency((int)cfg[1], count);
+        playerData.ChangeCurrency((int)cfg[(int)DailyRewardCfg.Key.RewardType], count);
 
         Game.UIPanelMgr.HidePanel(UIDailyRewardPanel.ID);
     }

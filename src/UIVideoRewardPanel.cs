@@ -107,7 +107,7 @@ public class UIVideoRewardPanel : UIPanel
 
 			var cwItem = new UICurrencyWidget();
 			cwItem.Init(go.transform.Find("Content/Currencies/Currency"));
-			cwItem.Refresh((int)cfg[1], (int)cfg[2]);
+			cwItem.Refresh((int)cfg[(int)VideoRewardCfg.Key.RewardType], (int)cfg[(int)VideoRewardCfg.Key.RewardCount]);
 			_cwItemList.Add(cwItem);
 
 			var btGet = go.transform.Find("Result/Button-Get");
@@ -140,9 +140,9 @@ public class UIVideoRewardPanel : UIPanel
 		for (int index = 0; index < _cwItemList.Count; index++)
 		{
 			var cfg = VideoRewardCfg.GetCfg(idList[index]);
-			float count = Mathf.Floor((int) cfg[2] * (playerData.Archive.CarRating));
+			float count = Mathf.Floor((int) cfg[(int)VideoRewardCfg.Key.RewardCount] * (playerData.Archive.CarRating));
 			
-			_cwItemList[index].Refresh((int) cfg[1], (int) count);
+			_cwItemList[index].Refresh((int) cfg[(int)VideoRewardCfg.Key.RewardType], (int) count);
 			
 		}
 
@@ -160,7 +160,7 @@ public class UIVideoRewardPanel : UIPanel
 			var cfg = VideoRewardCfg.GetCfg(idList[index]);
 
 			var str = LocalizationCfg.GetContent(9001);
-			_txItemTitleList[index].text = string.Format(str, cfg[0]);
+			_txItemTitleList[index].text = string.Format(str, cfg[(int)VideoRewardCfg.Key.ID]);
 		}
 
 		for (int index = 0; index < _objItemBtGetList.Count; index++)
@@ -255,9 +255,9 @@ public class UIVideoRewardPanel : UIPanel
 			var idList = VideoRewardCfg.GetIDs();
 			var cfg = VideoRewardCfg.GetCfg(idList[_onBtDoubleIndex]);
 
-			float count = Mathf.Floor((int) cfg[2] * (playerData.Archive.CarRating));
+			float count = Mathf.Floor((int) cfg[(int)VideoRewardCfg.Key.RewardCount] * (playerData.Archive.CarRating));
 			
-			playerData.ChangeCurrency((int)cfg[1], (int)count);
+			playerData.ChangeCurrency((int)cfg[(int)VideoRewardCfg.Key.RewardType], (int)count);
 
 			RefreshData();
 		}
