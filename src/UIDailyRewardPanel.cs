@@ -126,7 +126,7 @@ public class UIDailyRewardPanel : UIPanel
     List<GameObject> _objItemBtDoubleList;
     List<GameObject> _objItemWaitList;
     List<UnityEngine.UI.Text> _txItemWaitList;
-    List<GameObject> _objItemStatusList1;
+    List<GameObject> _objItemStatusList;
     #endregion
 
     /// <summary>
@@ -149,7 +149,7 @@ public class UIDailyRewardPanel : UIPanel
         _objItemBtDoubleList = new List<GameObject>();
         _objItemWaitList = new List<GameObject>();
         _txItemWaitList = new List<UnityEngine.UI.Text>();
-        _objItemStatusList1 = new List<GameObject>();
+        _objItemStatusList = new List<GameObject>();
 
         //添加项
         var idList = DailyRewardCfg.GetIDs();
@@ -189,7 +189,7 @@ public class UIDailyRewardPanel : UIPanel
             var txWait = obj.transform.Find("Result/WaitTime/Text").GetComponent<UnityEngine.UI.Text>();
             _txItemWaitList.Add(txWait);
 
-            _objItemStatusList1.Add(obj.transform.Find("Result/Status").gameObject);
+            _objItemStatusList.Add(obj.transform.Find("Result/Status").gameObject);
         }
        
         
@@ -244,9 +244,9 @@ public class UIDailyRewardPanel : UIPanel
             _objItemBtDoubleList[i].transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = LocalizationCfg.GetContent(9004);
         }
 
-        for (int i = 0; i < _objItemStatusList1.Count; ++i)
+        for (int i = 0; i < _objItemStatusList.Count; ++i)
         {
-            _objItemStatusList1[i].transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = LocalizationCfg.GetContent(9005);
+            _objItemStatusList[i].transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = LocalizationCfg.GetContent(9005);
         }
     }
 
@@ -260,7 +260,7 @@ public class UIDailyRewardPanel : UIPanel
             _objItemBtGetList[i].SetActive(false);
             _objItemBtDoubleList[i].SetActive(false);
             _objItemWaitList[i].SetActive(false);
-            _objItemStatusList1[i].SetActive(false);
+            _objItemStatusList[i].SetActive(false);
         }
 
         _canSignOn = CanSignOn();
@@ -293,8 +293,8 @@ public class UIDailyRewardPanel : UIPanel
                 if (signIndex < _objItemBtGetList.Count - 1)
                 {
                     //明天还可以领取, 显示尚未领取
-                    _objItemStatusList1[signIndex+1].SetActive(true);
-                    _objItemStatusList1[signIndex+1].transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = LocalizationCfg.GetContent(9005);
+                    _objItemStatusList[signIndex+1].SetActive(true);
+                    _objItemStatusList[signIndex+1].transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = LocalizationCfg.GetContent(9005);
 
                     
                     _objItemWaitList[signIndex+1].SetActive(false);
@@ -302,8 +302,8 @@ public class UIDailyRewardPanel : UIPanel
             }
             else
             {
-                _objItemStatusList1[signIndex].SetActive(true);
-                _objItemStatusList1[signIndex].transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = LocalizationCfg.GetContent(9005);
+                _objItemStatusList[signIndex].SetActive(true);
+                _objItemStatusList[signIndex].transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = LocalizationCfg.GetContent(9005);
             }
         }
     }
@@ -338,12 +338,12 @@ public class UIDailyRewardPanel : UIPanel
         {
             if(i < signIndex)
             {
-                _objItemStatusList1[i].SetActive(true);
-                _objItemStatusList1[i].transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = LocalizationCfg.GetContent(9003);
+                _objItemStatusList[i].SetActive(true);
+                _objItemStatusList[i].transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = LocalizationCfg.GetContent(9003);
             }
             else if(i > signIndex)
             {
-                _objItemWaitList[i].SetActive(!_objItemStatusList1[i].activeSelf);
+                _objItemWaitList[i].SetActive(!_objItemStatusList[i].activeSelf);
                 if(_canSignOn)
                 {
                     var showH = h + (i - signIndex - 2) * 24;
@@ -362,12 +362,12 @@ public class UIDailyRewardPanel : UIPanel
     {
         var name = tf.parent.parent.name;//自定义名称
         name = name.Substring(name.IndexOf('_') + 1);
-        var id = int.Parse(name);
+        var index = int.Parse(name);
 
         playerData.SignOn(DateTime.Now);
 
         var idList = DailyRewardCfg.GetIDs();
-        var cfg = DailyRewardCfg.GetCfg(idList[id]);
+        var cfg = DailyRewardCfg.GetCfg(idList[index]);
         playerData.ChangeCurrency((int)cfg[(int)DailyRewardCfg.Key.RewardType], (int)cfg[(int)DailyRewardCfg.Key.RewardCount]);
 
         Game.UIPanelMgr.HidePanel(UIDailyRewardPanel.ID);
@@ -378,8 +378,8 @@ public class UIDailyRewardPanel : UIPanel
     {
         var name = tf.parent.parent.name;//自定义名称
         name = name.Substring(name.IndexOf('_') + 1);
-        var id = int.Parse(name);
-        _onBtDoubleIndex = id;
+        var index = int.Parse(name);
+        _onBtDoubleIndex = index;
         if (ADSMgr.IsRewardedVideoAdReady(GlobalSetting.ADS_RewardedVideo_ID))
         {
             ADSMgr.PlayRewardedVideoAd(GlobalSetting.ADS_RewardedVideo_ID, (result) =>

@@ -32,7 +32,7 @@ public class UIVideoRewardPanel : UIPanel
 	private bool _canSignOn;
 	private DateTime _nextSignOnTime;
 
-	private int _onBtDoubleIndex;
+	private int _onBtGetIndex;
 
 	#endregion
 
@@ -228,7 +228,7 @@ public class UIVideoRewardPanel : UIPanel
 		name = name.Substring(name.IndexOf('_') + 1);
 		int index = int.Parse(name);
 
-		_onBtDoubleIndex = index;
+		_onBtGetIndex = index;
 
 		if (Core.ADSMgr.IsRewardedVideoAdReady(GlobalSetting.ADS_RewardedVideo_ID))
 		{
@@ -250,10 +250,10 @@ public class UIVideoRewardPanel : UIPanel
 	{
 		if (result == 0)
 		{
-			playerData.GetVideoReward(DateTime.Now, _onBtDoubleIndex + 1);
+			playerData.GetVideoReward(DateTime.Now, _onBtGetIndex + 1);
 
 			var idList = VideoRewardCfg.GetIDs();
-			var cfg = VideoRewardCfg.GetCfg(idList[_onBtDoubleIndex]);
+			var cfg = VideoRewardCfg.GetCfg(idList[_onBtGetIndex]);
 
 			float count = Mathf.Floor((int) cfg[(int)VideoRewardCfg.Key.RewardCount] * (playerData.Archive.CarRating));
 			
