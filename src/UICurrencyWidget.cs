@@ -29,13 +29,13 @@ public class UICurrencyWidget
 	{
 		var panel = (UIMainMenuPanel)UIPanelMgr.GetPanel(UIMainMenuPanel.ID);
 
-		var wan = (int) Mathf.Floor(currencyCount / 1000000);
+		var million = (int) Mathf.Floor(currencyCount / 1000000);
         var thousand = (int) Mathf.Floor((currencyCount % 1000000) / 1000);
         var single = (currencyCount % 1000);
         var curStr = string.Empty;
-        if (wan >= 1)
+        if (million >= 1)
         {
-            curStr = string.Format("{0:D},{1:D3},{2:D3}", wan, thousand, single);
+            curStr = string.Format("{0:D},{1:D3},{2:D3}", million, thousand, single);
         }
         else if (thousand >= 1)
         {

@@ -13,7 +13,7 @@ namespace UnityStandardAssets.CrossPlatformInput
         private float _axisValue;
         private float _pinchCurrent;
         private int _lastFrameTouchCount;
-        private bool _pinchging;
+        private bool _pinching;
 
         private float TouchRangeOfScreen = 0.01f;
 
@@ -67,12 +67,12 @@ namespace UnityStandardAssets.CrossPlatformInput
         {
             if (Input.touchCount == 2 && _lastFrameTouchCount != Input.touchCount)
             {
-                _pinchging = true;
+                _pinching = true;
                 _pinchCurrent = Vector3.Distance(Input.GetTouch(0).position, Input.GetTouch(1).position);
                 OnPinchStart();
             }
 
-            if (_pinchging)
+            if (_pinching)
             {
                 if (Input.touchCount > 1)
                 {
@@ -80,7 +80,7 @@ namespace UnityStandardAssets.CrossPlatformInput
                 }
                 else
                 {
-                    _pinchging = false;
+                    _pinching = false;
                     OnPinchEnd();
                 }
             }
