@@ -35,7 +35,7 @@ public class App : StateMachine
 	public Camera CpUICamera;
 	public RectTransform TfCanvas;
 
-	public AudioList GobalAudioList;
+	public AudioList GlobalAudioList;
 
 	public Stats CpStats;
 
@@ -254,7 +254,7 @@ public class App : StateMachine
 		TfCanvas = TfStartup.Find("GUIRoot/Canvas").GetComponent<RectTransform>();
 
 
-		GobalAudioList = TfStartup.GetComponent<AudioList>();
+		GlobalAudioList = TfStartup.GetComponent<AudioList>();
 
 		CpStats = TfStartup.GetComponent<Stats>();
 
