@@ -438,7 +438,7 @@ public class App : StateMachine
 			var carArchive = new CarArchive();
 			carArchive.AssetID = assetIDs[0];
 			carArchive.PaintColorHads.Add(1);
-			var paints = (List<Color>)carCfg[8];
+			var paints = (List<Color>)carCfg[(int)CarCfg.Key.PaintColor];
 			for (int i = 1; i < paints.Count; i++)
 			{
 				carArchive.PaintColorHads.Add(0);

@@ -223,7 +223,7 @@ public class UIGaragePanel : UIPanel
 
   private void RefreshTitle(CarArchive carArchive, IDictionary<int, object> carCfg)
   {
-    _txCarDesc.text = (string)(carCfg[2]);
+    _txCarDesc.text = (string)(carCfg[(int)CarCfg.Key.Desc]);
   }
 
   private void RefreshUnlockBuy(CarArchive carArchive, IDictionary<int, object> carCfg)
@@ -290,8 +290,8 @@ public class UIGaragePanel : UIPanel
     if (isBought == true) {
       _objBtStart.SetActive(true);
       _tgMenuPaintColor.interactable = true;
-      List<int> attrCounts = (List<int>)carCfg[11];
-      List<float> attrTopSpeeds = (List<float>)carCfg[14];
+      List<int> attrCounts = (List<int>)carCfg[(int)CarCfg.Key.Count];
+      List<float> attrTopSpeeds = (List<float>)carCfg[(int)CarCfg.Key.TopSpeed];
       if (carArchive.CountIndex < attrCounts.Count) {
         _objAttrCountBtUpgrade.SetActive(true);
       } else {
@@ -316,9 +316,9 @@ public class UIGaragePanel : UIPanel
     bool isBought = playerData.HasCar(carArchive.AssetID, out carArchiveIndex);
 
     // Count
-    List<int> attrCounts = (List<int>)carCfg[11];
-    List<int> attrCountArchivePriceTypes = (List<int>)carCfg[12];
-    List<int> attrCountArchivePriceCounts = (List<int>)carCfg[13];
+    List<int> attrCounts = (List<int>)carCfg[(int)CarCfg.Key.Count];
+    List<int> attrCountArchivePriceTypes = (List<int>)carCfg[(int)CarCfg.Key.Count_CurrencyType];
+    List<int> attrCountArchivePriceCounts = (List<int>)carCfg[(int)CarCfg.Key.Count_CurrencyCount];
     int attrCount = attrCounts[carArchive.CountIndex];
     int attrCountMax = attrCounts[attrCounts.Count - 1];
     _txAttrCountCurrentValue.text = "" + Mathf.Ceil(attrCount);
@@ -338,9 +338,9 @@ public class UIGaragePanel : UIPanel
       }
     }
 
-    List<float> attrTopSpeeds = (List<float>)carCfg[14];
-    List<int> attrTopSpeedArchivePriceTypes = (List<int>)carCfg[15];
-    List<int> attrTopSpeedArchivePriceCounts = (List<int>)carCfg[16];
+    List<float> attrTopSpeeds = (List<float>)carCfg[(int)CarCfg.Key.TopSpeed];
+    List<int> attrTopSpeedArchivePriceTypes = (List<int>)carCfg[(int)CarCfg.Key.TopSpeed_CurrencyType];
+    List<int> attrTopSpeedArchivePriceCounts = (List<int>)carCfg[(int)CarCfg.Key.TopSpeed_CurrencyCount];
     float attrTopSpeed = attrTopSpeeds[carArchive.TopSpeedIndex];
     _txAttrTopSpeedCurrentValue.text = "" + Mathf.Floor(attrTopSpeed * 3.6f);
     _imAttrTopSpeedCurrentValue.fillAmount = attrTopSpeed / CarCfg.AttributeLimit_TopSpeed;
@@ -351,8 +351,8 @@ public class UIGaragePanel : UIPanel
     if (isBought) {
       if (carArchive.TopSpeedIndex < attrTopSpeeds.Count - 1) {
         _objAttrTopSpeedBtUpgrade.SetActive(true);
-        float upgradeAddFillAmount = attrTopSpeeds[carArchive.TopSpeedIndex + 1] - attrTopSpeeds[carArchive.TopSpeedIndex]; 
-        _txAttrTopSpeedUpgradeAddValue.text = "" + Mathf.Round(upgradeAddFillAmount * 3.6f);
+        float topSpeedAdd = attrTopSpeeds[carArchive.TopSpeedIndex + 1] - attrTopSpeeds[carArchive.TopSpeedIndex]; 
+        _txAttrTopSpeedUpgradeAddValue.text = "" + Mathf.Round(topSpeedAdd * 3.6f);
         _cwAttrTopSpeedUpgrade.Refresh(attrTopSpeedArchivePriceTypes[carArchive.TopSpeedIndex], attrTopSpeedArchivePriceCounts[carArchive.TopSpeedIndex]);
       } else {
         _objAttrTopSpeedBtUpgrade.SetActive(false);
@@ -434,7 +434,7 @@ public class UIGaragePanel : UIPanel
       CarArchive carArchive;
       playerData.GetCarArchive(playerData.Archive.CurrentCarAssetID, out carArchive);
       var carCfg = CarCfg.GetCfg(carArchive.AssetID);
-      _cwPaintColorBuy.Refresh((int)carCfg[9], (int)carCfg[10]);
+      _cwPaintColorBuy.Refresh((int)carCfg[(int)CarCfg.Key.PaintColor_CurrencyType], (int)carCfg[(int)CarCfg.Key.PaintColor_CurrencyCount]);
     }
   }
 
@@ -449,7 +449,7 @@ public class UIGaragePanel : UIPanel
       var carCfg = CarCfg.GetCfg(carArchive.AssetID);
 
       _objPaintColorBtBuy.SetActive(true);
-      _cwPaintColorBuy.Refresh((int)carCfg[9], (int)carCfg[10]);
+      _cwPaintColorBuy.Refresh((int)carCfg[(int)CarCfg.Key.PaintColor_CurrencyType], (int)carCfg[(int)CarCfg.Key.PaintColor_CurrencyCount]);
     }
   }
 
