@@ -65,10 +65,8 @@ public class UIMainMenuPanel : UIPanel
 
     public void RefreshMsg()
     {
-        var b = dailyRewardPanel.CanSignOn();
-        _objBtDailyRewardMsg.SetActive(b);
-        b = videoRewardPanel.CanGet();
-        _objBtVideoRewardMsg.SetActive(b);
+        _objBtDailyRewardMsg.SetActive(dailyRewardPanel.CanSignOn());
+        _objBtVideoRewardMsg.SetActive(videoRewardPanel.CanGet());
     }
 
     public override List<int> ObserveDataIDs()
@@ -234,7 +232,6 @@ public class UIMainMenuPanel : UIPanel
         CarArchive carArchive = null;
         playerData.GetCarArchive(playerData.Archive.CurrentCarAssetID, out carArchive);
         carData.RefreshCar(carArchive);
-        var cars = CarCfg.GetCfg(carData.Archive.AssetID);
 
         menuState.SwitchCarModel(carData.Archive, () =>
         {
@@ -292,9 +289,9 @@ public class UIMainMenuPanel : UIPanel
         _ifNickname.text = playerData.Archive.Nickname;
 
         
-        _cwCopper.Refresh(0, playerData.Archive.CurrencyCopper);
-        _cwSilver.Refresh(1, playerData.Archive.CurrencySilver);
-        _cwGold.Refresh(2, playerData.Archive.CurrencyGold);
+        _cwCopper.Refresh((int)CurrencyType.Copper, playerData.Archive.CurrencyCopper);
+        _cwSilver.Refresh((int)CurrencyType.Silver, playerData.Archive.CurrencySilver);
+        _cwGold.Refresh((int)CurrencyType.Gold, playerData.Archive.CurrencyGold);
 
         RefreshBtADS();
     }
@@ -311,7 +308,7 @@ public class UIMainMenuPanel : UIPanel
             Game.UIPanelMgr.HidePanel(UIStorePanel.ID);
         }
         storePanel.CurType = UIStorePanel.Type.StorePanel;
-        storePanel.CurSkuType = 0;
+        storePanel.CurStoreType = (int)StoreUI.StoreType.Copper;
         Game.UIPanelMgr.ShowPanel(UIStorePanel.ID);
     }
 
@@ -322,7 +319,7 @@ public class UIMainMenuPanel : UIPanel
             Game.UIPanelMgr.HidePanel(UIStorePanel.ID);
         }
         storePanel.CurType = UIStorePanel.Type.StorePanel;
-        storePanel.CurSkuType = 1;
+        storePanel.CurStoreType = (int)StoreUI.StoreType.Silver;
         Game.UIPanelMgr.ShowPanel(UIStorePanel.ID);
     }
 
@@ -333,7 +330,7 @@ public class UIMainMenuPanel : UIPanel
             Game.UIPanelMgr.HidePanel(UIStorePanel.ID);
         }
         storePanel.CurType = UIStorePanel.Type.StorePanel;
-        storePanel.CurSkuType = 2;
+        storePanel.CurStoreType = (int)StoreUI.StoreType.Gold;
         Game.UIPanelMgr.ShowPanel(UIStorePanel.ID);
     }
 

@@ -66,35 +66,35 @@ public class UIStoreItemWidget
 	{
 		StoreCfgInfo = storeCfgInfo;
 
-		StoreID = (int)StoreCfgInfo[0];
+		StoreID = (int)StoreCfgInfo[(int)StoreCfg.Key.StoreID];
 
-		if ((int)StoreCfgInfo[1] == 3)
+		if ((int)StoreCfgInfo[(int)StoreCfg.Key.Store_Type] == 3)
 		{
 			_objTxTitle.SetActive(true);
 			_objCwTitle.SetActive(false);
 
-			var packName = int.Parse((string)StoreCfgInfo[2]);
-			_txTitle.text = LocalizationCfg.GetContent(packName);
+			var packTitleID = int.Parse((string)StoreCfgInfo[(int)StoreCfg.Key.Store_Title]);
+			_txTitle.text = LocalizationCfg.GetContent(packTitleID);
 		}
 		else
 		{
 			_objTxTitle.SetActive(false);
 			_objCwTitle.SetActive(true);
-			CwTitle.Refresh((int)StoreCfgInfo[1], (int)StoreCfgInfo[3]);
+			CwTitle.Refresh((int)StoreCfgInfo[(int)StoreCfg.Key.Store_Type], (int)StoreCfgInfo[(int)StoreCfg.Key.Store_Count]);
 		}
 
-		if ((int)StoreCfgInfo[6] == (int)StoreConfig.BuyType.Money)
+		if ((int)StoreCfgInfo[(int)StoreCfg.Key.CurrencyType] == (int)StoreConfig.BuyType.Money)
 		{
 			_objPrice.SetActive(true);
 			_objPriceADS.SetActive(false);
 		}
-		else if ((int)StoreCfgInfo[6] == (int)StoreConfig.BuyType.WatchADS)
+		else if ((int)StoreCfgInfo[(int)StoreCfg.Key.CurrencyType] == (int)StoreConfig.BuyType.WatchADS)
 		{
 			_objPrice.SetActive(false);
 			_objPriceADS.SetActive(true);
 		}
 
-		if ((int)StoreCfgInfo[8] == 0)
+		if ((int)StoreCfgInfo[(int)StoreCfg.Key.Sale] == 0)
 		{
 			_objSale.SetActive(false);
 		}
@@ -102,7 +102,7 @@ public class UIStoreItemWidget
 		{
 			_objSale.SetActive(true);
 			string strSale = LocalizationCfg.GetContent(4006);
-			_txSale.text = string.Format("%{0}0", (int)StoreCfgInfo[8]);
+			_txSale.text = string.Format("%{0}0", (int)StoreCfgInfo[(int)StoreCfg.Key.Sale]);
 		}
 	}
 
@@ -113,7 +113,7 @@ public class UIStoreItemWidget
 
 		if (storePanel != null)
 		{
-			var skuID = (string) StoreCfgInfo[4];
+			var skuID = (string) StoreCfgInfo[(int)StoreCfg.Key.SKU_ID];
 			var strKey = skuID.Substring(skuID.LastIndexOf('.') + 1);
 			_imDescIcon.sprite = storePanel.SpriteList_Item.GetSprite(strKey);
 		}

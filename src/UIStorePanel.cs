@@ -75,7 +75,7 @@ public class UIStorePanel : UIPanel
 
     public Type CurType = Type.StorePanel;
 
-    public int CurSkuType;
+    public int CurStoreType;
     private int _needCurrencyType = 0; // 需要的元件類型
     private int _needCurrencyCount = 0; // 需要的元件數量
 
@@ -119,7 +119,7 @@ public class UIStorePanel : UIPanel
         int storeCfgID = StoreCfg.GetStoreIDWithSkuID(skuID);
         IDictionary<int, object> storeCfgInfo = StoreCfg.GetCfg(storeCfgID);
         IAPManager.Product iapProduct = Core.IAPMgr.GetInfo(GlobalSetting.IAP_ID, skuID);
-        PurchaseDlg.SiwItem.CwTitle.Refresh((int)storeCfgInfo[1], (int)storeCfgInfo[3]);
+        PurchaseDlg.SiwItem.CwTitle.Refresh((int)storeCfgInfo[(int)StoreCfg.Key.Store_Type], (int)storeCfgInfo[(int)StoreCfg.Key.Store_Count]);
         PurchaseDlg.SiwItem.RefreshCfgInfo(storeCfgInfo);
         PurchaseDlg.SiwItem.RefreshProductInfo(iapProduct);
 
@@ -249,27 +249,27 @@ public class UIStorePanel : UIPanel
         for (int i = 0; i < storeCfgIDs.Count; i++)
         {
             IDictionary<int, object> storeCfgInfo = StoreCfg.GetCfg(storeCfgIDs[i]);
-            int skuType = (int)storeCfgInfo[1];
-            if (skuType == 4)
+            int storeType = (int)storeCfgInfo[(int)StoreCfg.Key.Store_Type];
+            if (storeType == 4)
             {
                 // 忽略PurchaseDialog所屬的購買項目
                 continue;
             }
 
             Transform tfCurPanelRoot = null;
-            if (skuType == 0)
+            if (storeType == (int)StoreUI.StoreType.Copper)
             {
                 // 銅幣
                 tfCurPanelRoot = StorePanel.TfCopperPanelRoot;
-            } else if (skuType == 1)
+            } else if (storeType == (int)StoreUI.StoreType.Silver)
             {
                 // 銀幣
                 tfCurPanelRoot = StorePanel.TfSilverPanelRoot;
-            } else if (skuType == 2)
+            } else if (storeType == (int)StoreUI.StoreType.Gold)
             {
                 // 金鐵
                 tfCurPanelRoot = StorePanel.TfGoldPanelRoot;
-            } else if (skuType == 3)
+            } else if (storeType == 3)
             {
                 // 贊助
                 tfCurPanelRoot = StorePanel.TfOtherPanelRoot;
@@ -405,16 +405,16 @@ public class UIStorePanel : UIPanel
                 StorePanel.ObjBottomMenu.SetActive(true);
 
                 Toggle curToggle = null;
-                if (CurSkuType == 0)
+                if (CurStoreType == (int)StoreUI.StoreType.Copper)
                 {
                     curToggle = StorePanel.TgMenuCopper;
-                } else if (CurSkuType == 1)
+                } else if (CurStoreType == (int)StoreUI.StoreType.Silver)
                 {
                     curToggle = StorePanel.TgMenuSilver;
-                } else if (CurSkuType == 2)
+                } else if (CurStoreType == (int)StoreUI.StoreType.Gold)
                 {
                     curToggle = StorePanel.TgMenuGold;
-                } else if (CurSkuType == 3)
+                } else if (CurStoreType == 3)
                 {
                     curToggle = StorePanel.TgMenuOther;
                 }
@@ -428,7 +428,7 @@ public class UIStorePanel : UIPanel
                     int storeID = StorePanel.SiwItems[i].StoreID;
                     IDictionary<int, object> storeCfgInfo = StoreCfg.GetCfg(storeID);
                     IAPManager.Product iapProduct = Core.IAPMgr.GetInfo(
-                        GlobalSetting.IAP_ID, (string)storeCfgInfo[4]);
+                        GlobalSetting.IAP_ID, (string)storeCfgInfo[(int)StoreCfg.Key.SKU_ID]);
                     StorePanel.SiwItems[i].RefreshProductInfo(iapProduct);
                 }
             } else if (CurType == Type.PurchaseDlg)
@@ -584,7 +584,7 @@ public class UIStorePanel : UIPanel
         }
 
         CurType = Type.StorePanel;
-        CurSkuType = (int)PurchaseDlg.SiwItem.StoreCfgInfo[1];
+        CurStoreType = (int)PurchaseDlg.SiwItem.StoreCfgInfo[(int)StoreCfg.Key.Store_Type];
         Game.UIPanelMgr.ShowPanel(UIStorePanel.ID);
 
         if (OnTogglePurchaseDlgCallback != null)
