@@ -87,11 +87,11 @@ public class ColorHue : MonoBehaviour {
 
         List<Color> list = new List<Color>();
 
-        for (int acrossI = 0; acrossI < _texHueHeight; acrossI++)
+        for (int y = 0; y < _texHueHeight; y++)
         {
-            for (int verticla = 0; verticla < _texHueWidth; verticla++)
+            for (int x = 0; x < _texHueWidth; x++)
             {
-                list.Add(pixelColors[verticla, acrossI]);
+                list.Add(pixelColors[x, y]);
             }
         }
 

@@ -92,28 +92,28 @@ public class ColorPallet : MonoBehaviour, IPointerDownHandler, IDragHandler {
 
         Color stepColor = (hueColor - Color.white) / (_texPalletWidth - 1);
 
-        for (int verticlaI = 0; verticlaI < _texPalletWidth; verticlaI++)
+        for (int x = 0; x < _texPalletWidth; x++)
         {
-            pixelColors[verticlaI, _texPalletHeight - 1] = Color.white + stepColor * verticlaI;
+            pixelColors[x, _texPalletHeight - 1] = Color.white + stepColor * x;
         }
 
-        for (int acrossI = 0; acrossI < _texPalletWidth; acrossI++)
+        for (int x = 0; x < _texPalletWidth; x++)
         {
-            stepColor = (pixelColors[acrossI, _texPalletHeight - 1] - Color.black) / (_texPalletHeight - 1);
+            stepColor = (pixelColors[x, _texPalletHeight - 1] - Color.black) / (_texPalletHeight - 1);
 
-            for (int verticlaI = 0; verticlaI < _texPalletHeight; verticlaI++)
+            for (int y = 0; y < _texPalletHeight; y++)
             {
-                pixelColors[acrossI, verticlaI] = Color.black + stepColor * verticlaI;
+                pixelColors[x, y] = Color.black + stepColor * y;
             }
         }
 
         List<Color> list = new List<Color>();
 
-        for (int verticlaI = 0; verticlaI < _texPalletHeight; verticlaI++)
+        for (int y = 0; y < _texPalletHeight; y++)
         {
-            for (int acrossI = 0; acrossI < _texPalletWidth; acrossI++)
+            for (int x = 0; x < _texPalletWidth; x++)
             {
-                list.Add(pixelColors[acrossI, verticlaI]);
+                list.Add(pixelColors[x, y]);
             }
         }
 

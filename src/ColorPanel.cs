@@ -132,37 +132,36 @@ public class ColorPanel : MonoBehaviour, IPointerDownHandler, IDragHandler {
     Color[] CalcPalletArrayColor(Color hueColor, int height)
     {
         int width = height;
-        int myHeight = height;
 
-        Color[,] pixelColors = new Color[width, myHeight];
+        Color[,] pixelColors = new Color[width, height];
 
-        Color stepColor = (hueColor - Color.white) / (myHeight - 1);
+        Color stepColor = (hueColor - Color.white) / (height - 1);
 
-        for (int verticlaI = 0; verticlaI < myHeight; verticlaI++)
+        for (int x = 0; x < height; x++)
         {
-            pixelColors[verticlaI, myHeight - 1] = Color.white + stepColor * verticlaI;
+            pixelColors[x, height - 1] = Color.white + stepColor * x;
         }
 
-        for (int acrossI = 0; acrossI < width; acrossI++)
+        for (int x = 0; x < width; x++)
         {
-            stepColor = (pixelColors[acrossI, myHeight - 1] - Color.black) / (myHeight - 1);
+            stepColor = (pixelColors[x, height - 1] - Color.black) / (height - 1);
 
-            for (int verticlaI = 0; verticlaI < myHeight; verticlaI++)
+            for (int y = 0; y < height; y++)
             {
-                pixelColors[acrossI, verticlaI] = Color.black + stepColor * verticlaI;
+                pixelColors[x, y] = Color.black + stepColor * y;
             }
         }
 
         List<Color> list = new List<Color>();
 
-        for (int verticlaI = 0; verticlaI < width; verticlaI++)
+        for (int x = 0; x < width; x++)
         {
-            list.Add(pixelColors[verticlaI, height - 1]);
+            list.Add(pixelColors[x, height - 1]);
         }
         // white to the hue along the top, then the hue down to black
-        for (int acrossI = height - 1; acrossI >= 0; acrossI--)
+        for (int y = height - 1; y >= 0; y--)
         {
-            list.Add(pixelColors[width - 1, acrossI]);
+            list.Add(pixelColors[width - 1, y]);
         }
 
         return list.ToArray();

@@ -182,8 +182,8 @@ public class UIPlayerHUDWidget : MonoBehaviour
                         result.x *= -1;
                     break;
                 case ImgShowType.Rectangle:
-                    result.x = (float)halfHeight / tan;
-                    if (result.x > -(float)halfWidth && result.x < (float)halfWidth)
+                    result.x = halfHeight / tan;
+                    if (result.x > -halfWidth && result.x < halfWidth)
                     {
                         result.y = halfHeight;
                         if (direction > 90)
@@ -194,10 +194,10 @@ public class UIPlayerHUDWidget : MonoBehaviour
                     }
                     else
                     {
-                        result.y = (float)halfWidth * tan;
-                        if (result.y > -(float)halfHeight && result.y < (float)halfHeight)
+                        result.y = halfWidth * tan;
+                        if (result.y > -halfHeight && result.y < halfHeight)
                         {
-                            result.x = (float)result.y / tan;
+                            result.x = result.y / tan;
                         }
                     }
                     if ((mult.y > 0))
