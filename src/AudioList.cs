@@ -100,9 +100,7 @@ public class AudioList : MonoBehaviour {
                 Debug.LogError("Audios Error ! Audio : " + i);
                 continue;
             }
-            AudioSource source = new AudioSource();
-
-            source = this.gameObject.AddComponent<AudioSource>();
+            AudioSource source = this.gameObject.AddComponent<AudioSource>();
 
             source.clip = Audios[i].Clip;
             source.playOnAwake = false;

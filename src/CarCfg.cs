@@ -273,7 +273,7 @@ public static class CarCfg
 
             List<float> topSpeeds = cfg[(int)CarCfg.Key.TopSpeed] as List<float>;
             float carTopSpeed = topSpeeds[Mathf.Min(carArchive.TopSpeedIndex, topSpeeds.Count - 1)];
-            float topSpeedRating = (float)(carTopSpeed - (_firstCarCfg[(int)Key.TopSpeed] as List<float>)[0]) / ((_lastCarCfg[(int)Key.TopSpeed] as List<float>)[(_lastCarCfg[(int)Key.TopSpeed] as List<float>).Count - 1] - (_firstCarCfg[(int)Key.TopSpeed] as List<float>)[0]);
+            float topSpeedRating = (carTopSpeed - (_firstCarCfg[(int)Key.TopSpeed] as List<float>)[0]) / ((_lastCarCfg[(int)Key.TopSpeed] as List<float>)[(_lastCarCfg[(int)Key.TopSpeed] as List<float>).Count - 1] - (_firstCarCfg[(int)Key.TopSpeed] as List<float>)[0]);
 
             float rating = countRating * 0.5f + topSpeedRating * 0.3f + topSpeedRating * 0.2f;
             rating = 1 + rating * 5;

@@ -27,8 +27,6 @@ public class UICurrencyWidget
 	
 	public void Refresh(int currencyType, int currencyCount)
 	{
-		var panel = (UIMainMenuPanel)UIPanelMgr.GetPanel(UIMainMenuPanel.ID);
-
 		var million = (int) Mathf.Floor(currencyCount / 1000000);
         var thousand = (int) Mathf.Floor((currencyCount % 1000000) / 1000);
         var single = (currencyCount % 1000);

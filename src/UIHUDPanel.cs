@@ -102,7 +102,7 @@ public class UIHUDPanel : UIPanel
 
     public void AddPlayerHUD(GameRule.Player player)
     {
-        GameObject go = Object.Instantiate(PromptPanel.PlayerHUD_GoPrefab) as GameObject;
+        GameObject go = Object.Instantiate(PromptPanel.PlayerHUD_GoPrefab);
         go.name = go.name.Replace("(Clone)", "_" + player.Character.UID);
         go.transform.SetParent(PromptPanel.PlayerHUD_TfRoot);
         go.transform.localPosition = Vector3.zero;
