@@ -51,9 +51,9 @@ public void RefreshData(int unlockPlayerLevel, int unlockCurrencyType, string un
     {
         TxName.text = LocalizationCfg.GetContent(2008);
         ObjUnlock.SetActive(false);
-        // Type 4 puts the count string into TxPrice as it is, so it may hold any text. Any other
+        // The IAP type puts the count string into TxPrice as it is, so it may hold any text. Any other
         // type goes through int.Parse, which throws on non-numeric text.
-        if (buyCurrencyType == 4)
+        if (buyCurrencyType == (int)CurrencyType.IAP)
         {
             Cw.GO.SetActive(false);
             TxPrice.gameObject.SetActive(true);
@@ -71,7 +71,7 @@ public void RefreshData(int unlockPlayerLevel, int unlockCurrencyType, string un
         TxName.text = LocalizationCfg.GetContent(2009);
         ObjUnlock.SetActive(true);
         TxUnlockLevel.text = string.Empty + unlockPlayerLevel;
-        if (unlockCurrencyType == 4)
+        if (unlockCurrencyType == (int)CurrencyType.IAP)
         {
             Cw.GO.SetActive(false);
             TxPrice.gameObject.SetActive(true);
