@@ -12,11 +12,11 @@ public class AStarTreeNode<T> {
     /// </summary>
     public int Level;
     /// <summary>
-    /// xv 最优
+    /// xv: the x of the node's centre
     /// </summary>
     public float Xv;
     /// <summary>
-    /// yv 最劣
+    /// yv: the y of the node's centre
     /// </summary>
     public float Yv;
     /// <summary>
