@@ -85,12 +85,12 @@ public static class CarCfg
 
             List<int> counts = new List<int>();
             string countStr = _content[index][(int)Key.Count];
-            string[] counts1 = countStr.Split('|');
-            for (int i = 0; i < counts1.Length; i++)
+            string[] countStrs = countStr.Split('|');
+            for (int i = 0; i < countStrs.Length; i++)
             {
-                if (!string.IsNullOrEmpty(counts1[i]))
+                if (!string.IsNullOrEmpty(countStrs[i]))
                 {
-                    counts.Add(int.Parse(counts1[i]));
+                    counts.Add(int.Parse(countStrs[i]));
                 }
             }
             cfg[(int)Key.Count] = counts;
@@ -98,12 +98,12 @@ public static class CarCfg
 
             List<int> countCurrencyTypes = new List<int>();
             string countCurrencyTypeStr = _content[index][(int)Key.Count_CurrencyType];
-            string[] countCurrencyTypes1 = countCurrencyTypeStr.Split('|');
-            for (int i = 0; i < countCurrencyTypes1.Length; i++)
+            string[] countCurrencyTypeStrs = countCurrencyTypeStr.Split('|');
+            for (int i = 0; i < countCurrencyTypeStrs.Length; i++)
             {
-                if (!string.IsNullOrEmpty(countCurrencyTypes1[i]))
+                if (!string.IsNullOrEmpty(countCurrencyTypeStrs[i]))
                 {
-                    countCurrencyTypes.Add(int.Parse(countCurrencyTypes1[i]));
+                    countCurrencyTypes.Add(int.Parse(countCurrencyTypeStrs[i]));
                 }
             }
             cfg[(int)Key.Count_CurrencyType] = countCurrencyTypes;
@@ -111,12 +111,12 @@ public static class CarCfg
 
             List<int> countCurrencyCounts = new List<int>();
             string countCurrencyCountStr = _content[index][(int)Key.Count_CurrencyCount];
-            string[] countCurrencyCounts1 = countCurrencyCountStr.Split('|');
-            for (int i = 0; i < countCurrencyCounts1.Length; i++)
+            string[] countCurrencyCountStrs = countCurrencyCountStr.Split('|');
+            for (int i = 0; i < countCurrencyCountStrs.Length; i++)
             {
-                if (!string.IsNullOrEmpty(countCurrencyCounts1[i]))
+                if (!string.IsNullOrEmpty(countCurrencyCountStrs[i]))
                 {
-                    countCurrencyCounts.Add(int.Parse(countCurrencyCounts1[i]));
+                    countCurrencyCounts.Add(int.Parse(countCurrencyCountStrs[i]));
                 }
             }
             cfg[(int)Key.Count_CurrencyCount] = countCurrencyCounts;
@@ -124,12 +124,12 @@ public static class CarCfg
 
             List<float> topSpeeds = new List<float>();
             string topSpeedStr = _content[index][(int)Key.TopSpeed];
-            string[] topSpeds1 = topSpeedStr.Split('|');
-            for (int i = 0; i < topSpeds1.Length; i++)
+            string[] topSpeedStrs = topSpeedStr.Split('|');
+            for (int i = 0; i < topSpeedStrs.Length; i++)
             {
-                if (!string.IsNullOrEmpty(topSpeds1[i]))
+                if (!string.IsNullOrEmpty(topSpeedStrs[i]))
                 {
-                    topSpeeds.Add(float.Parse(topSpeds1[i]));
+                    topSpeeds.Add(float.Parse(topSpeedStrs[i]));
                 }
             }
             cfg[(int)Key.TopSpeed] = topSpeeds;
@@ -137,12 +137,12 @@ public static class CarCfg
 
             List<int> topSpeedCurrencyTypes = new List<int>();
             string topSpeedCurrencyTypeStr = _content[index][(int)Key.TopSpeed_CurrencyType];
-            string[] topSpeedCurrencyTypes1 = topSpeedCurrencyTypeStr.Split('|');
-            for (int i = 0; i < topSpeedCurrencyTypes1.Length; i++)
+            string[] topSpeedCurrencyTypeStrs = topSpeedCurrencyTypeStr.Split('|');
+            for (int i = 0; i < topSpeedCurrencyTypeStrs.Length; i++)
             {
-                if (!string.IsNullOrEmpty(topSpeedCurrencyTypes1[i]))
+                if (!string.IsNullOrEmpty(topSpeedCurrencyTypeStrs[i]))
                 {
-                    topSpeedCurrencyTypes.Add(int.Parse(topSpeedCurrencyTypes1[i]));
+                    topSpeedCurrencyTypes.Add(int.Parse(topSpeedCurrencyTypeStrs[i]));
                 }
             }
             cfg[(int)Key.TopSpeed_CurrencyType] = topSpeedCurrencyTypes;
@@ -150,12 +150,12 @@ public static class CarCfg
 
             List<int> topSpeedCurrencyCounts = new List<int>();
             string topSpeedCurrencyCountStr = _content[index][(int)Key.TopSpeed_CurrencyCount];
-            string[] topSpeedCurrencyCounts1 = topSpeedCurrencyCountStr.Split('|');
-            for (int i = 0; i < topSpeedCurrencyCounts1.Length; i++)
+            string[] topSpeedCurrencyCountStrs = topSpeedCurrencyCountStr.Split('|');
+            for (int i = 0; i < topSpeedCurrencyCountStrs.Length; i++)
             {
-                if (!string.IsNullOrEmpty(topSpeedCurrencyCounts1[i]))
+                if (!string.IsNullOrEmpty(topSpeedCurrencyCountStrs[i]))
                 {
-                    topSpeedCurrencyCounts.Add(int.Parse(topSpeedCurrencyCounts1[i]));
+                    topSpeedCurrencyCounts.Add(int.Parse(topSpeedCurrencyCountStrs[i]));
                 }
             }
             cfg[(int)Key.TopSpeed_CurrencyCount] = topSpeedCurrencyCounts;

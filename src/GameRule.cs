@@ -87,24 +87,24 @@ public class GameRule
         List<int> idList = NicknameCfg.GetIDs();
         idList.RemoveAt(0);
 
-        List<int> autoArray = new List<int>();
+        List<int> nicknameIDs = new List<int>();
         do
         {
-            int tempI = UnityEngine.Random.Range(0, idList.Count);
-            int tempID = idList[tempI];
-            if (!autoArray.Contains(tempID))
+            int randomIndex = UnityEngine.Random.Range(0, idList.Count);
+            int nicknameID = idList[randomIndex];
+            if (!nicknameIDs.Contains(nicknameID))
             {
-                autoArray.Add(tempID);
-                idList.Remove(tempID);
+                nicknameIDs.Add(nicknameID);
+                idList.Remove(nicknameID);
             }
-        } while (autoArray.Count < playState.OtherPlayers.Count);
+        } while (nicknameIDs.Count < playState.OtherPlayers.Count);
 
         for (int i = 0; i < playState.OtherPlayers.Count; i++)
         {
             Player tempPlayer = new Player();
             tempPlayer.Character = playState.OtherPlayers[i];
             tempPlayer.BeKilled = false;
-            tempPlayer.Nickname = NicknameCfg.GetContent(autoArray[i]);
+            tempPlayer.Nickname = NicknameCfg.GetContent(nicknameIDs[i]);
             Players.Add(tempPlayer);
         }
 
