@@ -271,14 +271,14 @@ public class Character : Unit
     /// </summary>
     public void MoveRigidbody(float deltaTime, Vector3 direction)
 	{
-		Vector3 myGoal = direction.normalized * Setting.Attribute.TopSpeed;
-		ThisAgent.Move (myGoal * deltaTime);
+		Vector3 velocity = direction.normalized * Setting.Attribute.TopSpeed;
+		ThisAgent.Move (velocity * deltaTime);
 
         // Skips LookRotation on a zero vector. Otherwise the model child turns 5*deltaTime of the
         // way toward the heading each call, e.g. 0.1 at deltaTime 0.02.
-        if (myGoal != Vector3.zero)
+        if (velocity != Vector3.zero)
         {
-            TfCharacter.rotation = Quaternion.Lerp(TfCharacter.rotation, Quaternion.LookRotation(myGoal), 5 * deltaTime);
+            TfCharacter.rotation = Quaternion.Lerp(TfCharacter.rotation, Quaternion.LookRotation(velocity), 5 * deltaTime);
         }
     }
 
@@ -385,18 +385,18 @@ public class Character : Unit
         // Only the Main type keeps its child colliders enabled.
         if (Setting.ControlType == CharacterSetting.CharacterControlType.Main)
         {
-            var colliders0 = ThisTransform.GetComponentsInChildren<Collider>();
-            for (var i = 0; i < colliders0.Length; ++i)
+            var colliders = ThisTransform.GetComponentsInChildren<Collider>();
+            for (var i = 0; i < colliders.Length; ++i)
             {
-                colliders0[i].enabled = true;
+                colliders[i].enabled = true;
             }
         }
         else
         {
-            var colliders1 = ThisTransform.GetComponentsInChildren<Collider>();
-            for (var i = 0; i < colliders1.Length; ++i)
+            var colliders = ThisTransform.GetComponentsInChildren<Collider>();
+            for (var i = 0; i < colliders.Length; ++i)
             {
-                colliders1[i].enabled = false;
+                colliders[i].enabled = false;
             }
         }
 
