@@ -109,8 +109,8 @@ public class NPCManager
             CharacterSetting setting = CarCfg.GetNPCSetting(AssetName);
             setting.AssetName = player.Setting.AssetName;
             
-            var InstanceID = CharacterManager.Instance.CreateCharacter(setting);
-            var car = CharacterManager.Instance.GetCharacter(InstanceID);
+            var characterID = CharacterManager.Instance.CreateCharacter(setting);
+            var car = CharacterManager.Instance.GetCharacter(characterID);
 
             SpawnNPC(car);
             player.SubordinateGroup.Attach(car);
@@ -125,8 +125,8 @@ public class NPCManager
             CharacterSetting setting = CarCfg.GetNPCSetting(AssetName);
             setting.AssetName = player.Setting.AssetName;
 
-            var InstanceID = CharacterManager.Instance.CreateCharacter(setting);
-            var car = CharacterManager.Instance.GetCharacter(InstanceID);
+            var characterID = CharacterManager.Instance.CreateCharacter(setting);
+            var car = CharacterManager.Instance.GetCharacter(characterID);
 
             SpawnNPC(car);
             player.SubordinateGroup.Attach(car);
@@ -188,10 +188,10 @@ public class NPCManager
         }
 
         //波间隔
-        float carsWait = Random.Range(SpawnSetting.MaxWaveWait, SpawnSetting.MinWaveWait);
+        float waveWait = Random.Range(SpawnSetting.MaxWaveWait, SpawnSetting.MinWaveWait);
         // The callback for this countdown queues the next wave, so a new wave begins after every
         // car task before it in the queue has been added.
-        CountdownTask waveCDTask = new CountdownTask(carsWait, NPCManager_SpawnCarWaveCallback, null);
+        CountdownTask waveCDTask = new CountdownTask(waveWait, NPCManager_SpawnCarWaveCallback, null);
         _taskMgr.AddTask(waveCDTask);
     }
 
