@@ -314,8 +314,8 @@ public class UIStorePanel : UIPanel
             .Find("PurchaseDlg/Frame/Content/Item_Prefab/Title/Currency"));
         #endregion
 
-        var btScaffold = PanelObj.Find("StorePanel/Top/Title/BT_Back").GetComponent<Button>();
-        btScaffold.onClick.AddListener(UIStorePanel_OnBtBack);
+        var btTopBack = PanelObj.Find("StorePanel/Top/Title/BT_Back").GetComponent<Button>();
+        btTopBack.onClick.AddListener(UIStorePanel_OnBtBack);
 
         var btBack = PanelObj.Find("BT_Back").GetComponent<Button>();
         btBack.onClick.AddListener(UIStorePanel_OnBtBack);
@@ -530,7 +530,7 @@ public class UIStorePanel : UIPanel
 
         if (menuState.CurrentStatus == MenuState.Status.MainMenu)
         {
-            // 返回UIScafflod
+            // 返回UIMainMenuPanel
             Game.UIPanelMgr.ShowPanel(UIMainMenuPanel.ID);
         }
     }
@@ -564,7 +564,7 @@ public class UIStorePanel : UIPanel
 
         if (menuState.CurrentStatus == MenuState.Status.MainMenu)
         {
-            // 返回UIScafflod
+            // 返回UIMainMenuPanel
             Game.UIPanelMgr.ShowPanel(UIMainMenuPanel.ID);
         }
 
