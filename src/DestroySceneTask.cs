@@ -4,7 +4,7 @@ using Base;
 
 public class DestroySceneTask : Task
 {
-    public Action<string, Transform> SceneCreatedEvent;
+    public Action<string, Transform> SceneDestroyedEvent;
     Transform _sceneObj;
 
     public DestroySceneTask(Transform sceneObj)

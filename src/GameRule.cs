@@ -47,7 +47,7 @@ public class GameRule
     UIHUDPanel hudPanel;
     UIHUDPopupPanel hudPopupPanel;
 
-    float _tempRealtimeSinceStartup;
+    float _lastRealtimeSinceStartup;
 
     bool _started;
 
@@ -133,7 +133,7 @@ public class GameRule
     public void Reset()
     {
         Countdown = GlobalSetting.Countdown;
-        _tempRealtimeSinceStartup = Time.realtimeSinceStartup;
+        _lastRealtimeSinceStartup = Time.realtimeSinceStartup;
 
         KillValue = 0;
 
@@ -147,8 +147,8 @@ public class GameRule
             return;
         }
 
-        float deltaTime = Time.realtimeSinceStartup - _tempRealtimeSinceStartup;
-        _tempRealtimeSinceStartup = Time.realtimeSinceStartup;
+        float deltaTime = Time.realtimeSinceStartup - _lastRealtimeSinceStartup;
+        _lastRealtimeSinceStartup = Time.realtimeSinceStartup;
 
         Countdown -= deltaTime;
 
@@ -231,7 +231,7 @@ public class GameRule
     public void Continue()
     {
         _started = true;
-        _tempRealtimeSinceStartup = Time.realtimeSinceStartup;
+        _lastRealtimeSinceStartup = Time.realtimeSinceStartup;
     }
 
     public void Stop()
